@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class TestBounce : MonoBehaviour
+{
+    public GameObject TargetObject;
+
+    public float kValue = 100f;
+    public float bValue = 1f;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        if (!TargetObject)
+        {
+            return;
+        }
+
+        var transform_pos = TargetObject.transform.position;
+        var difference = transform_pos - transform.position;
+
+        GetComponent<Rigidbody>().AddForce(kValue * difference - bValue * GetComponent<Rigidbody>().velocity);
+    }
+}
