@@ -42,7 +42,7 @@ public class GameButtonUI : MonoBehaviour
 
     }
 
-	public void FadeIn(TweenCallback fn, float dur, bool tweenInPauseMode = false)
+	public void FadeIn(TweenCallback fn, float dur = 1f, bool tweenInPauseMode = false)
 	{
 
 		Vector3 leftBorderPos = leftBorder.transform.localPosition, rightBorderPos = rightBorder.transform.localPosition;

@@ -8,7 +8,7 @@ using UnityEngine.Assertions.Must;
 public partial class TutorialAI : MonoBehaviour
 {
     public void AddTextBox(Vector3 localPos, Vector3 boxSize, Vector3 textSize, 
-        string text, int voiceLineIndex)
+        string text, int dialogueAction)
     {
         AddTextBox(localPos, boxSize, textSize, text);
     }

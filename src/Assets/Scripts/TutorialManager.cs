@@ -3,6 +3,7 @@ using UnityEngine;
 using System.Linq;
 using DG.Tweening;
 using UnityEngine.SceneManagement;
+using ExtensionMethods;
 
 public class TutorialManager : MonoBehaviour
 {

@@ -1,0 +1,36 @@
+// The scenes of the game's build, in build order, each built by code in the place of Unity's scene files: the objects
+// the scene's scripts find, with the components and field values they read, and blank art.
+using System;
+using UnityEngine;
+
+namespace Example
+{
+    public static partial class Scenes
+    {
+        public const float FrameTime = 1f / 60f;
+
+        public static void Register()
+        {
+            Engine.RegisterScene("Splash", Splash);
+            Engine.RegisterScene("MainMenu", () => { });
+            Engine.RegisterScene("The Arena", () => { });
+            Engine.RegisterScene("Network 2", () => { });
+            Engine.RegisterScene("TutorialV2", () => { });
+            Engine.RegisterScene("TutorialTest", () => { });
+        }
+
+        // A scene object named name under parent, with the given components.
+        public static GameObject Make(string name, Transform parent = null, params Type[] components)
+        {
+            var go = new GameObject(name, components);
+            if (parent != null) go.transform.SetParent(parent, false);
+            return go;
+        }
+
+        public static T Add<T>(this GameObject go) where T : Component => go.AddComponent<T>();
+
+        // Blank art: a material with no texture, a silent clip.
+        public static Material Blank() => new Material(Shader.Find("Standard"));
+        public static AudioClip Silence(string name, float seconds = 0.5f) => AudioClip.Create(name, (int)(seconds * 8000), 1, 8000, false);
+    }
+}
