@@ -14,6 +14,9 @@ namespace Example
             logic.copyright = Make("Copyright", logic.transform).Add<TextMesh>();
             logic.snowballTitle = Make("SnowballTitle", logic.transform).Add<TextMesh>();
             logic.mask = Make("Mask", logic.transform).Add<Image>();
+            logic.digiLogo.material.SetFloat("_DissolveAmount", 1f);
+            logic.snowballLogo.material.SetFloat("_DissolveAmount", 1f);
+            logic.copyright.color = logic.snowballTitle.color = logic.mask.color = Color.clear;
         }
     }
 }
