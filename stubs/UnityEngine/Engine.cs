@@ -108,9 +108,11 @@ namespace UnityEngine
         // Brings a component's life in line with its object's state: Awake once active, OnEnable/OnDisable as it goes.
         internal static void Refresh(Component c)
         {
-            if (c.destroyed || !c.gameObject.InScene) return;
-            if (pendingAwake != null) { if (!pendingAwake.Contains(c)) pendingAwake.Add(c); return; }
-            bool active = c.gameObject.activeInHierarchy;
+            if (c.destroyed) return;
+            bool inScene = c.gameObject.InScene;
+            if (!inScene && !c.live) return;   // a template never wakes
+            if (pendingAwake != null && inScene) { if (!pendingAwake.Contains(c)) pendingAwake.Add(c); return; }
+            bool active = inScene && c.gameObject.activeInHierarchy;
             if (active && !c.awoken)
             {
                 c.awoken = true;

@@ -3,4 +3,3 @@ namespace UnityEngine.Audio { internal static class NamespaceMarker { } }
 namespace UnityEngine.EventSystems { internal static class NamespaceMarker { } }
 namespace UnityEngine.Assertions { internal static class NamespaceMarker { } }
 namespace UnityEngine.Assertions.Must { internal static class NamespaceMarker { } }
-namespace UnityEngine.Networking { internal static class NamespaceMarker { } }
