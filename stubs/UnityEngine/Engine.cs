@@ -38,8 +38,11 @@ namespace UnityEngine
         // Clears every object and all time, as a fresh start of the player.
         public static void Reset()
         {
-            foreach (var go in objects.ToArray()) go.destroyed = true;
-            foreach (var c in behaviours) c.destroyed = true;
+            foreach (var go in objects.ToArray())
+            {
+                go.destroyed = true;
+                foreach (var c in go.components) c.destroyed = true;
+            }
             objects.Clear(); behaviours.Clear(); toDestroy.Clear();
             pendingScene = null; pendingAsync = null; QuitRequested = false; fixedAccumulator = 0;
             Time.Reset();

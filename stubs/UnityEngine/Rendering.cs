@@ -61,7 +61,7 @@ namespace UnityEngine
 
     public sealed class LineRenderer : Renderer
     {
-        public Vector3[] positions = new Vector3[0];
+        public Vector3[] positions = new Vector3[2];
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
         public bool useWorldSpace { get; set; } = true;
