@@ -31,5 +31,131 @@ namespace Example
             data.IndexTip.localPosition = new Vector3(0f, 0f, 0.1f);
             data.Base = Make("Base", anchor.transform).transform;
         }
+
+        // The rig of the battle scenes: the hands that pick, merge, pass and throw orbs and press buttons, the shield
+        // gesture, the support display on the right hand and the health display on the left wrist. The scene has named
+        // the layers ("Buttons", "Blue Orbs", "Red Orbs", "PlayerShield") before.
+        public static GameObject BattleRig(Vector3 position)
+        {
+            var player = PlayerRig(position);
+            var space = player.transform.Find("OVRCameraRig/TrackingSpace");
+            var left = space.Find("LeftHandAnchor").gameObject.Add<L_HandMovementV2>();
+            var right = space.Find("RightHandAnchor").gameObject.Add<R_HandMovementV2>();
+            foreach (var hand in new HandMovementV2[] { left, right })
+            {
+                var finger = hand.gameObject.Add<SphereCollider>();
+                finger.radius = 0.02f;
+                finger.isTrigger = true;
+                hand.gameObject.layer = LayerMask.NameToLayer("Buttons");
+                var model = Make("Hand", hand.transform).transform;
+                model.localPosition = new Vector3(0f, 0.2f, -0.2f); // where orbs are held: clear of the finger
+                var spell = Make("SpellPosition", model, typeof(BallSnatchProxy)).Add<SphereCollider>();
+                spell.radius = 0.05f;
+                spell.isTrigger = true;
+                Make("Holder", Make("HandPivot", model).transform).transform.localScale = new Vector3(0.3f, 0.3f, 0.3f);
+                hand.gameObject.Add<BallSnatch>();
+                hand.layerMask = LayerMask.GetMask("Blue Orbs", "Red Orbs");
+                hand.PickErrorPrefab = Alert("PickAlert", a => a.IsPickAlert = true);
+                hand.ThrowErrorPrefab = Alert("ThrowAlert", a => { });
+            }
+
+            var support = Make("SupportDisplay", right.transform).Add<SupportDisplay>();
+            foreach (var shape in new[] { "Bounce", "Multishot", "Range", "Shrink", "SpeedUp", "Light" }) Mesh(shape, support.transform);
+            support.SupportDisplayBurstPrefab = Effect("SupportDisplayBurst");
+            support.SupportDisplayTrailPrefab = Effect("SupportDisplayTrail", typeof(TrailRenderer));
+
+            var health = Make("HealthDisplay", left.transform).Add<HealthDisplayV2>();
+            var front = Make("DisplayFront", health.transform).transform;
+            var bracelet = Make("Bracelet", front).transform;
+            for (int i = 0; i < 20; i++) Mesh("Bar" + i, bracelet);
+            Make("Health", front, typeof(TextMesh));
+            Make("Lower", health.transform);
+            health.HealthAlertPrefab = Alert("HealthAlert", null);
+
+            var shield = left.gameObject.Add<GestureShield2>();
+            shield.LeftHand = left;
+            shield.RightHand = right;
+            shield.ShieldPrefab = ShieldPrefab();
+
+            left.leftPalm = left.transform.Find("Palm");
+            right.rightPalm = right.transform.Find("Palm");
+            left.MergeErrorPrefab = Alert("MergeAlert", a => a.IsMergeAlert = true);
+            right.CombinationTipPrefab = Engine.Prefab("CombinationTip");
+            right.CombinationTipPrefab.Add<ShowCombinationTip>();
+            Make("Tip", right.CombinationTipPrefab.transform, typeof(TextMesh)).GetComponent<TextMesh>().text = "Combination";
+            Make("Combination", right.CombinationTipPrefab.transform, typeof(TextMesh));
+            return player;
+        }
+
+        // The player's shield (ShieldEffect2), made by the shield gesture.
+        static GameObject ShieldPrefab()
+        {
+            var shield = Shield("Shield", "PlayerShield");
+            var effect = shield.Add<ShieldEffect2>();
+            effect.ShieldStatusPrefab = ShieldStatus("ShieldStatus");
+            effect.ShieldAlertPrefab = Alert("ShieldAlert", a => a.IsShieldAlert = true);
+            effect.BlueActivatedColor = new Color(0.3f, 0.8f, 1f);
+            effect.RedActivatedColor = new Color(1f, 0.3f, 0.3f);
+            return shield;
+        }
+
+        // A shield of either side: child 0 the mini shield (its hum, child 0 its damage mesh), two trails, child 3 the
+        // shield's meshes, and the box that stops orbs.
+        static GameObject Shield(string name, string side)
+        {
+            var shield = Engine.Prefab(name);
+            shield.tag = side;
+            shield.layer = LayerMask.NameToLayer(side);
+            shield.Add<BoxCollider>();
+            var mini = Mesh("Mini", shield.transform);
+            mini.Add<AudioSource>().playOnAwake = false;
+            Mesh("Damage", mini.transform);
+            Make("LeftTrail", shield.transform, typeof(TrailRenderer));
+            Make("RightTrail", shield.transform, typeof(TrailRenderer));
+            Mesh("Front", Mesh("Body", shield.transform).transform);
+            return shield;
+        }
+
+        // A shield's status read-out: front and back icons, the percentage, the tick with its front and back.
+        static GameObject ShieldStatus(string name)
+        {
+            var status = Engine.Prefab(name);
+            Mesh("FrontIcon", status.transform);
+            Mesh("BackIcon", status.transform);
+            Make("Percentage", status.transform, typeof(TextMesh));
+            var tick = Make("Tick", status.transform).transform;
+            Mesh("FrontTick", tick);
+            Mesh("BackTick", tick);
+            return status;
+        }
+
+        // An alert panel: background and left bar, the alert text, the message text; a ThrowAlert of the given kind
+        // unless it is HealthDisplayV2's (kind null).
+        static GameObject Alert(string name, System.Action<ThrowAlert> kind)
+        {
+            var alert = Engine.Prefab(name);
+            if (kind != null) kind(alert.Add<ThrowAlert>());
+            Mesh("Background", alert.transform);
+            Mesh("Left", alert.transform);
+            Make("Alert", alert.transform, typeof(TextMesh));
+            Make("Message", alert.transform, typeof(TextMesh));
+            return alert;
+        }
+
+        // Blank art: an object drawn with a blank material; an effect that only plays particles.
+        static GameObject Mesh(string name, Transform parent, Vector3 position = default)
+        {
+            var go = Make(name, parent);
+            go.transform.localPosition = position;
+            go.Add<MeshRenderer>().sharedMaterial = Blank();
+            return go;
+        }
+        static GameObject Effect(string name, params System.Type[] components)
+        {
+            var effect = Engine.Prefab(name);
+            effect.Add<ParticleSystem>();
+            foreach (var t in components) effect.AddComponent(t);
+            return effect;
+        }
     }
 }

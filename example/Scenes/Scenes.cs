@@ -13,7 +13,7 @@ namespace Example
         {
             Engine.RegisterScene("Splash", Splash);
             Engine.RegisterScene("MainMenu", () => { });
-            Engine.RegisterScene("The Arena", () => { });
+            Engine.RegisterScene("The Arena", Arena);
             Engine.RegisterScene("Network 2", () => { });
             Engine.RegisterScene("TutorialV2", () => { });
             Engine.RegisterScene("TutorialTest", () => { });
