@@ -12,11 +12,11 @@ namespace Example
         public static void Register()
         {
             Engine.RegisterScene("Splash", Splash);
-            Engine.RegisterScene("MainMenu", () => { });
+            Engine.RegisterScene("MainMenu", MainMenu);
             Engine.RegisterScene("The Arena", Arena);
-            Engine.RegisterScene("Network 2", () => { });
-            Engine.RegisterScene("TutorialV2", () => { });
-            Engine.RegisterScene("TutorialTest", () => { });
+            Engine.RegisterScene("Network 2", NetworkMatch);
+            Engine.RegisterScene("TutorialV2", RobotTutorial);
+            Engine.RegisterScene("TutorialTest", OldTutorial);
         }
 
         // A scene object named name under parent, with the given components.

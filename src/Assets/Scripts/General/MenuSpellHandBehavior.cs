@@ -34,9 +34,10 @@ public class MenuSpellHandBehavior : MonoBehaviour
             && Vector3.Dot(-head.forward, throwVelocity) < 0.0f)
         {
             spell.transform.SetParent(null);
-            DOTween.To(() => { return spell.GetComponent<SphereCollider>().radius; },
-                    x => { spell.GetComponent<SphereCollider>().radius = x; },
-                    spell.GetComponent<SphereCollider>().radius * 2f, 0.1f);
+            SphereCollider thrownCollider = spell.GetComponent<SphereCollider>();
+            DOTween.To(() => { return thrownCollider.radius; },
+                    x => { thrownCollider.radius = x; },
+                    thrownCollider.radius * 2f, 0.1f);
             string layer = "Blue Orbs";
 
             spell.GetComponent<BallBehaviour>().Throw(throwVelocity, LayerMask.NameToLayer(layer), false, false);

@@ -58,7 +58,7 @@ public class MenuStatsPanel : MonoBehaviour
 
 
         //populate stats
-        if (!PlayerPrefs.HasKey("Stats1")) PlayerPrefs.SetFloat("Stats1", 0);
+        if (!PlayerPrefs.HasKey("Stats1")) PlayerPrefs.SetInt("Stats1", 0);
         if (!PlayerPrefs.HasKey("Stats2")) PlayerPrefs.SetInt("Stats2", 0);
         if (!PlayerPrefs.HasKey("Stats3")) PlayerPrefs.SetInt("Stats3", 0);
         if (!PlayerPrefs.HasKey("Stats4-W")) PlayerPrefs.SetInt("Stats4-W", 1);
@@ -66,7 +66,7 @@ public class MenuStatsPanel : MonoBehaviour
         if (!PlayerPrefs.HasKey("Stats5")) PlayerPrefs.SetInt("Stats5", 0);
         if (!PlayerPrefs.HasKey("Stats6")) PlayerPrefs.SetInt("Stats6", 0);
 
-        gameStatsText.text = PlayerPrefs.GetFloat("Stats1").ToString() + "\n" +
+        gameStatsText.text = PlayerPrefs.GetInt("Stats1").ToString() + "\n" +
             PlayerPrefs.GetInt("Stats2").ToString() + "\n" +
             PlayerPrefs.GetInt("Stats3").ToString() + "\n" +
             (PlayerPrefs.GetInt("Stats4-W") / (float)PlayerPrefs.GetInt("Stats4-T") * 100f).ToString() + "%" + "\n\n" +

@@ -1,0 +1,9 @@
+namespace Example
+{
+    public static partial class Scenes
+    {
+        static void NetworkMatch()
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Example
+{
+    public static partial class Scenes
+    {
+        static void RobotTutorial()
+        {
+        }
+
+        static void OldTutorial()
+        {
+        }
+    }
+}
