@@ -1,0 +1,104 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Components that act on their own in the battle: the old enemy's homing volleys, the grab-and-throw ball, the core's
+// effect pusher and the hovered button panel.
+public class ArenaComponentTests : Game
+{
+    [Fact]
+    public void EnemyAIVolleysHomeOntoThePlayersSide()
+    {
+        using (Engine.DeferAwake())
+        {
+            var enemy = Place.At("EnemyAI", new Vector3(0f, 3f, 10f)).AddComponent<EnemyAI>();
+            enemy.ProjectilePrefab = Engine.Prefab("Missile");
+            enemy.ProjectilePrefab.AddComponent<HomingMissile>();
+        }
+        Run(1.05f);
+        var missiles = Object.FindObjectsOfType<HomingMissile>().Select(m => m.transform).ToList();
+        Assert.Equal(3, missiles.Count);
+        var last = new Dictionary<Transform, Vector3>();
+        Assert.True(RunUntil(() =>
+        {
+            foreach (var m in missiles.Where(m => m)) last[m] = m.position;
+            return missiles.All(m => !m);
+        }, 6f));
+        foreach (var end in last.Values)
+        {
+            Assert.InRange(end.z, -11.8f, -11.2f);
+            Assert.InRange(end.x, -1.3f, 2.3f);
+            Assert.InRange(end.y, 0.2f, 2.8f);
+        }
+    }
+
+    [Fact]
+    public void MultiThrowLobsFromLowHandsAndThrowsStraightFromHighOnes()
+    {
+        MultiThrow ball;
+        OVRGrabber hand;
+        using (Engine.DeferAwake())
+        {
+            Example.Scenes.PlayerRig(Vector3.zero);
+            hand = GameObject.Find("RightHandAnchor").AddComponent<OVRGrabber>();
+            ball = Place.At("Ball", new Vector3(0f, 1.2f, 0.5f)).AddComponent<MultiThrow>();
+        }
+        Engine.Step(Example.Scenes.FrameTime);
+        var body = ball.GetComponent<Rigidbody>();
+        body.useGravity = false;
+
+        hand.transform.position = new Vector3(0.2f, 1.2f, 0.3f);   // 0.4 below the eye: a lob
+        ball.GrabBegin(hand, null);
+        ball.GrabEnd(Vector3.forward, Vector3.zero);
+        Assert.True(body.useGravity);
+
+        hand.transform.position = new Vector3(0.2f, 0.6f, 0.3f);   // 1.0 below the eye: a straight throw
+        ball.GrabBegin(hand, null);
+        ball.GrabEnd(Vector3.forward, Vector3.zero);
+        Assert.False(body.useGravity);
+    }
+
+    [Fact]
+    public void EffectPusherPushesLingeringEffectsAwayFromItsCore()
+    {
+        using (Engine.DeferAwake())
+        {
+            var pusher = Place.At("BluePusher", new Vector3(0f, 1f, -10f), typeof(BoxCollider), typeof(Rigidbody));
+            pusher.GetComponent<BoxCollider>().isTrigger = true;
+            pusher.GetComponent<BoxCollider>().size = new Vector3(4f, 4f, 2f);
+            pusher.GetComponent<Rigidbody>().isKinematic = true;
+            var push = pusher.AddComponent<EffectPusher>();
+            push.PushEffect = Engine.Prefab("PushEffect");
+        }
+        var effect = Place.At("Smoke", new Vector3(0f, 1f, -10f), typeof(SphereCollider));
+        effect.tag = "Pushable Effect";
+        var stone = Place.At("Stone", new Vector3(0.5f, 1f, -10f), typeof(SphereCollider));
+        Run(0.1f);
+        Assert.NotNull(effect.transform.Find("PushEffect(Clone)"));
+        Assert.True(effect.transform.position.z > -10f);
+        Assert.Equal(-10f, stone.transform.position.z);
+    }
+
+    [Fact]
+    public void HoverExpandGrowsWhileAFingerIsInItAndShrinksAfter()
+    {
+        Load("The Arena");
+        var right = GameObject.Find("RightHandAnchor").transform;
+        HoverExpand panel;
+        using (Engine.DeferAwake())
+        {
+            panel = Place.At("Flux", right.position + new Vector3(0f, 0f, 1f), typeof(BoxCollider)).AddComponent<HoverExpand>();
+            panel.gameObject.layer = right.gameObject.layer;
+            panel.transform.localScale = Vector3.one * 0.2f;
+        }
+        Run(0.5f);
+        Assert.Equal(1.5f, panel.transform.localScale.x, 2);
+        right.position = panel.transform.position;
+        Run(0.5f);
+        Assert.Equal(1.7f, panel.transform.localScale.x, 2);
+        right.position += new Vector3(0f, 0f, -2f);
+        Run(0.5f);
+        Assert.Equal(1.5f, panel.transform.localScale.x, 2);
+    }
+}
