@@ -116,9 +116,9 @@ public class HealthDisplayV2 : MonoBehaviour
 		if (HealthValue < 0.0f)
 			return;
 
+		HealthValue -= damage;
 		if (HealthValue > 100.0f)
 			HealthValue = 100.0f;
-		HealthValue -= damage;
 		HealthValue = HealthValue < 0.0f ? 0.0f : HealthValue;
 
 		FrontText.GetComponent<TextMesh>().text = Mathf.CeilToInt(HealthValue).ToString() + "%";
