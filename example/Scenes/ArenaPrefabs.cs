@@ -17,7 +17,7 @@ namespace Example
         }
 
         // An orb (BallBehaviour): a trigger sphere, a body that waits kinematic in a hand, its light (on once thrown) and
-        // child 0, the "Holder" mesh whose rim shows the hand that holds it.
+        // child 0, the "Holder" mesh whose rim shows the hand that holds it; its description when the palm turns to the eye.
         static GameObject Orb(string name, Type type, int damage = 0)
         {
             var orb = Engine.Prefab(name);
@@ -26,11 +26,14 @@ namespace Example
             orb.Add<Rigidbody>().isKinematic = true;
             orb.Add<Light>().enabled = false;
             Mesh("Holder", orb.transform);
+            var description = orb.Add<ShowOrbDescription>();
+            description.CombinationLeftPrefab = Description("DescriptionLeft");
+            description.CombinationRightPrefab = Description("DescriptionRight");
             return orb;
         }
 
         // An element orb on a pedestal: picked by a hand (BallBounce springs it to the hand), merged with another held
-        // one (BallMerge and its read-outs), described when the palm turns to the eye (ShowOrbDescription).
+        // one (BallMerge and its read-outs).
         static GameObject Element(string name, Type type)
         {
             var orb = Orb(name, type);
@@ -44,9 +47,6 @@ namespace Example
             merge.CombinationLeftPrefab = Combination("CombinationLeft", "LineEnd");
             merge.CombinationRightPrefab = Combination("CombinationRight", "Line");
             merge.CombinationEffectVFX = Effect("CombinationEffect");
-            var description = orb.Add<ShowOrbDescription>();
-            description.CombinationLeftPrefab = Description("DescriptionLeft");
-            description.CombinationRightPrefab = Description("DescriptionRight");
             return orb;
         }
 
