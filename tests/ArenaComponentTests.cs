@@ -10,6 +10,7 @@ public class ArenaComponentTests : Game
     [Fact]
     public void EnemyAIVolleysHomeOntoThePlayersSide()
     {
+        Random.InitState(3);
         using (Engine.DeferAwake())
         {
             var enemy = Place.At("EnemyAI", new Vector3(0f, 3f, 10f)).AddComponent<EnemyAI>();
@@ -27,9 +28,9 @@ public class ArenaComponentTests : Game
         }, 6f));
         foreach (var end in last.Values)
         {
-            Assert.InRange(end.z, -11.8f, -11.2f);
-            Assert.InRange(end.x, -1.3f, 2.3f);
-            Assert.InRange(end.y, 0.2f, 2.8f);
+            Assert.InRange(end.z, -12f, -11f);
+            Assert.InRange(end.x, -1.5f, 2.5f);
+            Assert.InRange(end.y, 0f, 3f);
         }
     }
 

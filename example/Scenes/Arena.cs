@@ -20,6 +20,31 @@ namespace Example
         // then the end screens and the button back to the main menu.
         static void Arena()
         {
+            var (arena, end, eyes) = Battle();
+            var buttons = arena.gameObject.Add<GameButtonLogic>();
+            buttons.black_fade = Engine.Prefab("BlackFade");
+            buttons.black_fade.Add<Image>().color = new Color(0f, 0f, 0f, 0f);
+            (buttons.leftCanvas, buttons.rightCanvas, buttons.ctrCanvas) = eyes;
+
+            var menu = Make("AISelectionMenu").transform;
+            menu.position = new Vector3(0f, 0f, -6.8f);
+            var levels = new[] { "EasyAIButton", "NormalAIButton", "HardAIButton" };
+            for (int i = 0; i < levels.Length; i++)
+            {
+                int press = i + 1;
+                var level = ButtonUI(levels[i], menu, new Vector3(i - 1f, 1.3f, 0f), () => buttons.OnPress(press), true);
+                Mesh("EnemyVari_04", level.headerPanel.transform);
+            }
+            var back = ButtonUI("EndScreenButton", null, new Vector3(0f, 1.3f, -6.8f), () => buttons.OnPress(0), false);
+            end.buttonUI = back.gameObject;
+
+            AI(arena.RedWallHealth.GetComponent<WallHealthBarV2>());
+        }
+
+        // What both battle scenes ("The Arena", "Network 2") have: the two sides with their cores, pedestals and heal
+        // zones, the player, the game logic with its end screens, the spells and the managers.
+        static (ArenaLogic, WinLoseLogic, (GameObject, GameObject, GameObject)) Battle()
+        {
             foreach (var (number, layer) in BattleLayers) Engine.Layers[number] = layer;
             Resources.Register("Prefabs/SupportOrbTaken", Effect("SupportOrbTaken"));
             Managers();
@@ -59,21 +84,6 @@ namespace Example
             var game = Make("Game Logic");
             var arena = game.Add<ArenaLogic>();
             var end = game.Add<WinLoseLogic>();
-            var buttons = game.Add<GameButtonLogic>();
-            buttons.black_fade = Engine.Prefab("BlackFade");
-            buttons.black_fade.Add<Image>().color = new Color(0f, 0f, 0f, 0f);
-            (buttons.leftCanvas, buttons.rightCanvas, buttons.ctrCanvas) = eyes;
-
-            var menu = Make("AISelectionMenu").transform;
-            menu.position = new Vector3(0f, 0f, -6.8f);
-            var levels = new[] { "EasyAIButton", "NormalAIButton", "HardAIButton" };
-            for (int i = 0; i < levels.Length; i++)
-            {
-                int press = i + 1;
-                var level = ButtonUI(levels[i], menu, new Vector3(i - 1f, 1.3f, 0f), () => buttons.OnPress(press), true);
-                Mesh("EnemyVari_04", level.headerPanel.transform);
-            }
-            var back = ButtonUI("EndScreenButton", null, new Vector3(0f, 1.3f, -6.8f), () => buttons.OnPress(0), false);
 
             arena.ArenaBox = Mesh("ArenaBox", null).GetComponent<MeshRenderer>();
             arena.RedTimer = Timer("RedTimer", new Vector3(2.5f, 4f, 11f));
@@ -124,7 +134,6 @@ namespace Example
             end.gestureShield = player.GetComponentInChildren<GestureShield2>();
             end.supportDisplay = player.GetComponentInChildren<SupportDisplay>();
             end.ObjectsToShrinkToZero = new List<GameObject>();
-            end.buttonUI = back.gameObject;
 
             var balls = Spells();
             balls.HealthDisplay = wrist;
@@ -134,8 +143,7 @@ namespace Example
             Sanctuary("RedSanctuary", SanctuaryEffect.Sides.Red, 9f);
             Pusher("BluePusher", EffectPusher.Sides.Blue, -10.6f);
             Pusher("RedPusher", EffectPusher.Sides.Red, 10.6f);
-
-            AI(arena.RedWallHealth.GetComponent<WallHealthBarV2>());
+            return (arena, end, eyes);
         }
 
         // The managers every battle scene has, each with blank clips for its sounds.

@@ -810,9 +810,9 @@ public class MyNetworkManager : NetworkManager
 	}
 
 	public void NetworkExitToMainMenu() {
-		if (hostJoinPressed) return;
+		if (!hostJoinPressed) return;
 
-		hostJoinPressed = true;
+		hostJoinPressed = false;
 
 		NetworkWriter writer = new NetworkWriter();
 		writer.StartMessage((short)NetworkID.DISCONNECT);

@@ -326,7 +326,7 @@ public class ArenaLogic : MonoBehaviour
                 }
                 StatsManager.instance.Set("MatchScore4", score);
 
-                GetComponent<WinLoseLogic>().SetWinner(WinLoseLogic.PLAYER.RED, MyNetworkManager.GetInstance().IsServer() ? WinLoseLogic.PLAYER.RED : WinLoseLogic.PLAYER.BLUE);
+                GetComponent<WinLoseLogic>().SetWinner(WinLoseLogic.PLAYER.RED, MyNetworkManager.GetInstance().IsServer() ? WinLoseLogic.PLAYER.BLUE : WinLoseLogic.PLAYER.RED);
                 _gameOver = true;
                 DestroySpawns();
             }
@@ -348,7 +348,7 @@ public class ArenaLogic : MonoBehaviour
                 }
                 StatsManager.instance.Set("MatchScore4", score);
 
-                GetComponent<WinLoseLogic>().SetWinner(WinLoseLogic.PLAYER.BLUE, MyNetworkManager.GetInstance().IsServer() ? WinLoseLogic.PLAYER.RED : WinLoseLogic.PLAYER.BLUE);
+                GetComponent<WinLoseLogic>().SetWinner(WinLoseLogic.PLAYER.BLUE, MyNetworkManager.GetInstance().IsServer() ? WinLoseLogic.PLAYER.BLUE : WinLoseLogic.PLAYER.RED);
                 _gameOver = true;
                 DestroySpawns();
             }
