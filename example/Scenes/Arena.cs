@@ -46,6 +46,8 @@ namespace Example
         static (ArenaLogic, WinLoseLogic, (GameObject, GameObject, GameObject)) Battle()
         {
             foreach (var (number, layer) in BattleLayers) Engine.Layers[number] = layer;
+            foreach (var side in new[] { "Blue Orbs", "Red Orbs" })   // one side's orbs pass through each other
+                Physics.IgnoreLayerCollision(LayerMask.NameToLayer(side), LayerMask.NameToLayer(side));
             Resources.Register("Prefabs/SupportOrbTaken", Effect("SupportOrbTaken"));
             Managers();
 

@@ -179,7 +179,7 @@ namespace Example
 
         static void Trigger(GameObject effect, float radius)
         {
-            var area = effect.Add<SphereCollider>();
+            var area = effect.GetComponent<SphereCollider>() ?? effect.Add<SphereCollider>();
             area.radius = radius;
             area.isTrigger = true;
         }

@@ -177,7 +177,16 @@ namespace UnityEngine
         static Physics()
         {
             Engine.FixedStep += Step;
-            Engine.ResetHooks += () => { colliders.Clear(); bodies.Clear(); touching.Clear(); gravity = defaultGravity; };
+            Engine.ResetHooks += () => { colliders.Clear(); bodies.Clear(); touching.Clear(); ignoredLayers.Clear(); gravity = defaultGravity; };
+        }
+
+        // The layer collision matrix of the project settings, which the host fills: solid contacts between ignored
+        // layers are skipped.
+        static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            var pair = (Math.Min(layer1, layer2), Math.Max(layer1, layer2));
+            if (ignore) ignoredLayers.Add(pair); else ignoredLayers.Remove(pair);
         }
 
         internal static void Track(Collider c, bool live) { if (live) colliders.Add(c); else colliders.Remove(c); }
@@ -341,6 +350,8 @@ namespace UnityEngine
                     bool trigger = cols[i].isTrigger || cols[j].isTrigger;
                     bool dynA = ra is object && ra.Dynamic, dynB = rb is object && rb.Dynamic;
                     if (!trigger && !dynA && !dynB) continue;
+                    int la = cols[i].gameObject.layer, lb = cols[j].gameObject.layer;
+                    if (!trigger && ignoredLayers.Contains((Math.Min(la, lb), Math.Max(la, lb)))) continue;
                     if (!Near(shapes[i], shapes[j], Skin)) continue;
                     float depth = Penetration(shapes[i], shapes[j], out var n);
                     if (depth < (trigger ? 0f : -Skin)) continue;
