@@ -70,27 +70,6 @@ namespace UnityEngine
             UpdateAutoTangents();
         }
 
-        public int MoveKey(int index, Keyframe key)
-        {
-            if (index < 0 || index >= list.Count) throw new ArgumentOutOfRangeException(nameof(index));
-            list.RemoveAt(index);
-            int i = 0;
-            while (i < list.Count && list[i].time < key.time) i++;
-            list.Insert(i, key);
-            UpdateAutoTangents();
-            return i;
-        }
-
-        public void ClearKeys() { list.Clear(); }
-
-        public void SmoothTangents(int index, float weight)
-        {
-            var k = list[index];
-            float s = SmoothSlope(index);
-            k.inTangent = s; k.outTangent = s;
-            list[index] = k;
-        }
-
         // Catmull-Rom-like slope: through the two neighbours for inner keys, towards the only neighbour at the ends.
         float SmoothSlope(int i)
         {
@@ -136,13 +115,5 @@ namespace UnityEngine
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0, s), new Keyframe(timeEnd, valueEnd, s, 0));
         }
 
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0, 0), new Keyframe(timeEnd, valueEnd, 0, 0));
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value) =>
-            new AnimationCurve(new Keyframe(timeStart, value, 0, 0), new Keyframe(timeEnd, value, 0, 0));
     }
 }

@@ -58,15 +58,6 @@ namespace UnityEngine
 
         public static Vector3 insideUnitSphere => onUnitSphere * (float)Math.Cbrt(value);
 
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                float phi = value * 2f * Mathf.PI, r = (float)Math.Sqrt(value);
-                return new Vector2(r * (float)Math.Cos(phi), r * (float)Math.Sin(phi));
-            }
-        }
-
         // Uniformly distributed rotation (Shoemake's method).
         public static Quaternion rotation
         {
@@ -77,8 +68,6 @@ namespace UnityEngine
                 return new Quaternion(a * (float)Math.Sin(u2), a * (float)Math.Cos(u2), b * (float)Math.Sin(u3), b * (float)Math.Cos(u3));
             }
         }
-
-        public static Quaternion rotationUniform => rotation;
 
         public static Color ColorHSV() => ColorHSV(0f, 1f, 0f, 1f, 0f, 1f, 1f, 1f);
         public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax, float valueMin, float valueMax, float alphaMin = 1f, float alphaMax = 1f)
