@@ -8,13 +8,6 @@ namespace Example
 {
     public static partial class Scenes
     {
-        // The layers that the battle scenes' scripts name, in Unity's one table for all scenes (the menu's numbers kept):
-        // thrown orbs of each side and their SpellCombiner children, held orbs, the VR buttons with the fingers that press
-        // them (VRButton looks on its own layer), the cores and the shields.
-        static readonly (int, string)[] BattleLayers = { (8, "Blue Orbs"), (9, "Red Orbs"), (10, "Mergable Element Orbs"),
-            (11, "Blue Orbs Special"), (13, "Buttons"), (14, "Red Orbs Special"), (15, "PlayerCore"), (16, "EnemyCore"),
-            (17, "PlayerShield"), (18, "EnemyShield") };
-
         // "The Arena": the player (blue, z < 0) against SimpleAI (red, z > 0). The difficulty buttons start the
         // countdown, the centre wall opens, both sides' element orbs spawn and the match runs until a core falls;
         // then the end screens and the button back to the main menu.
@@ -45,9 +38,6 @@ namespace Example
         // zones, the player, the game logic with its end screens, the spells and the managers.
         static (ArenaLogic, WinLoseLogic, (GameObject, GameObject, GameObject)) Battle()
         {
-            foreach (var (number, layer) in BattleLayers) Engine.Layers[number] = layer;
-            foreach (var side in new[] { "Blue Orbs", "Red Orbs" })   // one side's orbs pass through each other
-                Physics.IgnoreLayerCollision(LayerMask.NameToLayer(side), LayerMask.NameToLayer(side));
             Resources.Register("Prefabs/SupportOrbTaken", Effect("SupportOrbTaken"));
             Managers();
 

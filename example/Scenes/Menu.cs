@@ -13,11 +13,6 @@ namespace Example
         // roll of the wrist, the monolith that opens onto the chosen scene, and the stats, help, credits and settings panels.
         static void MainMenu()
         {
-            Engine.Layers[BlueOrbs] = "Blue Orbs";
-            Engine.Layers[MergableElementOrbs] = "Mergable Element Orbs";
-            Engine.Layers[MenuPanels] = "Menu Panels";
-            Engine.Layers[Buttons] = "Buttons";
-
             // The managers first: MenuLogic's Start plays the ambient music through BGMManager.
             var bgm = Make("BGMManager", null, typeof(AudioSource)).Add<BGMManager>();
             bgm.AmbientBGM = Silence("Ambient", 60f);

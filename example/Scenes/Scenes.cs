@@ -9,8 +9,18 @@ namespace Example
     {
         public const float FrameTime = 1f / 60f;
 
+        // The project's layers, as its settings name them: the orbs of each side (held, thrown, and their SpellCombiner
+        // children), the menu's panels, the VR buttons with the fingers that press them, the cores and the shields.
+        static readonly (int, string)[] ProjectLayers = { (8, "Blue Orbs"), (9, "Red Orbs"), (10, "Mergable Element Orbs"),
+            (11, "Blue Orbs Special"), (12, "Menu Panels"), (13, "Buttons"), (14, "Red Orbs Special"), (15, "PlayerCore"),
+            (16, "EnemyCore"), (17, "PlayerShield"), (18, "EnemyShield") };
+
         public static void Register()
         {
+            foreach (var (number, layer) in ProjectLayers) Engine.Layers[number] = layer;
+            foreach (var side in new[] { "Blue Orbs", "Red Orbs" })   // one side's orbs pass through each other
+                Physics.IgnoreLayerCollision(LayerMask.NameToLayer(side), LayerMask.NameToLayer(side));
+
             Engine.RegisterScene("Splash", Splash);
             Engine.RegisterScene("MainMenu", MainMenu);
             Engine.RegisterScene("The Arena", Arena);

@@ -420,6 +420,7 @@ public abstract class HandMovementV2 : MonoBehaviour
         HoldingSpell = false;
 
         spell.GetComponent<ShowOrbDescription>().Disable();
+        spell.transform.DOKill();
         spell.transform.SetParent(null);
         SphereCollider sphereCollider = spell.GetComponent<SphereCollider>();
         DOTween.To(() => sphereCollider.radius, x => sphereCollider.radius = x, sphereCollider.radius * 2f, 0.1f);
