@@ -34,9 +34,9 @@ namespace Example
             AI(arena.RedWallHealth.GetComponent<WallHealthBarV2>());
         }
 
-        // What both battle scenes ("The Arena", "Network 2") have: the two sides with their cores, pedestals and heal
-        // zones, the player, the game logic with its end screens, the spells and the managers.
-        static (ArenaLogic, WinLoseLogic, (GameObject, GameObject, GameObject)) Battle()
+        // What every scene played in the arena has: the managers, the ground, both cores, the pedestals with their
+        // elements, the player with the "2DSounds" and the flash-bang canvases at the eye, and the support spawner.
+        static (ElementSpawner, GameObject, (GameObject, GameObject, GameObject), SupportSpawner) Field()
         {
             Resources.Register("Prefabs/SupportOrbTaken", Effect("SupportOrbTaken"));
             Managers();
@@ -56,19 +56,27 @@ namespace Example
 
             var player = BattleRig(new Vector3(0f, 0f, -8.5f));
             var eye = OVRHandData.centerEye;
-            var wrist = player.GetComponentInChildren<HealthDisplayV2>();
             Make("2DSounds", eye, typeof(AudioSource)).GetComponent<AudioSource>().playOnAwake = false;
             var eyes = (Make("LeftEye Flashbang", eye), Make("RightEye Flashbang", eye), Make("CenterEye Flashbang", eye));
 
             var support = Make("SupportManager").Add<SupportSpawner>();
-            support.enabled = false;
             support.baseOrb = SupportOrb();
             support.icons = new Texture2D[5];
             for (int i = 0; i < 5; i++) support.icons[i] = new Texture2D { name = "SupportIcon" + i };
             support.yOffset = 3.5f;
-            support.zPlane = 0f;
             support.size = new Vector2(3f, 0.75f);
             support.spawnTimeRange = new Vector2(5f, 10f);
+            return (spawner, player, eyes, support);
+        }
+
+        // What both battle scenes ("The Arena", "Network 2") have: the two sides with their cores, pedestals and heal
+        // zones, the player, the game logic with its end screens, the spells and the managers.
+        static (ArenaLogic, WinLoseLogic, (GameObject, GameObject, GameObject)) Battle()
+        {
+            var (spawner, player, eyes, support) = Field();
+            var eye = OVRHandData.centerEye;
+            var wrist = player.GetComponentInChildren<HealthDisplayV2>();
+            support.enabled = false;
 
             Mesh("CenterWall", null, new Vector3(0f, 3f, 0f));
             Make("CenterText", null, typeof(TextMesh)).transform.position = new Vector3(0f, 2.6f, -4f);
@@ -93,23 +101,41 @@ namespace Example
             arena.RedScreen = Mesh("RedScreen", null, new Vector3(0f, 3f, 11.4f)).GetComponent<MeshRenderer>();
             arena.BlueScreen = Mesh("BlueScreen", null, new Vector3(0f, 3f, -11.4f)).GetComponent<MeshRenderer>();
 
+            EndScreens(end, arena.RedLight, arena.BlueLight, arena.RedWallHealth, arena.BlueWallHealth, spawner, support, player);
+            end.black_lambert.name = "black_lambert";
+            end.redTimer = arena.RedTimer.gameObject;
+            end.blueTimer = arena.BlueTimer.gameObject;
+
+            var balls = Spells();
+            balls.HealthDisplay = wrist;
+            balls.GameLogic = arena;
+
+            Sanctuary("BlueSanctuary", SanctuaryEffect.Sides.Blue, -9f);
+            Sanctuary("RedSanctuary", SanctuaryEffect.Sides.Red, 9f);
+            Pusher("BluePusher", EffectPusher.Sides.Blue, -10.6f);
+            Pusher("RedPusher", EffectPusher.Sides.Red, 10.6f);
+            return (arena, end, eyes);
+        }
+
+        // The end of a match (WinLoseLogic): the lights over the result, the planes that close the lost half, the walls'
+        // read-outs, the score screens that count up the score, the damage and the headshots.
+        static void EndScreens(WinLoseLogic end, Light red, Light blue, GameObject redWall, GameObject blueWall,
+            ElementSpawner spawner, SupportSpawner support, GameObject player)
+        {
             end.winLight = LightPrefab("WinLight");
             end.loseLight = LightPrefab("LoseLight");
             end.bluePos = Make("BluePos");
             end.bluePos.transform.position = new Vector3(0f, 0f, -6f);
             end.redPos = Make("RedPos");
             end.redPos.transform.position = new Vector3(0f, 0f, 6f);
-            end.enemyLight = arena.RedLight.gameObject;
-            end.playerLight = arena.BlueLight.gameObject;
+            end.enemyLight = red.gameObject;
+            end.playerLight = blue.gameObject;
             end.splitPlane = Mesh("SplitPlane", null, new Vector3(0f, 3f, -0.01f));
             end.splitPlaneEnemy = Mesh("SplitPlaneEnemy", null, new Vector3(0f, 3f, 0.01f));
             end.walls = Mesh("Walls", null);
             end.black_lambert = Blank();
-            end.black_lambert.name = "black_lambert";
-            end.redHealthDisplayer = arena.RedWallHealth;
-            end.blueHealthDisplayer = arena.BlueWallHealth;
-            end.redTimer = arena.RedTimer.gameObject;
-            end.blueTimer = arena.BlueTimer.gameObject;
+            end.redHealthDisplayer = redWall;
+            end.blueHealthDisplayer = blueWall;
             end.winScoreScreen = ScoreScreen("WinScoreScreen", "WinText");
             end.loseScoreScreen = ScoreScreen("LoseScoreScreen", "LoseText");
             foreach (var side in new[] { "Win", "Lose" })
@@ -126,16 +152,6 @@ namespace Example
             end.gestureShield = player.GetComponentInChildren<GestureShield2>();
             end.supportDisplay = player.GetComponentInChildren<SupportDisplay>();
             end.ObjectsToShrinkToZero = new List<GameObject>();
-
-            var balls = Spells();
-            balls.HealthDisplay = wrist;
-            balls.GameLogic = arena;
-
-            Sanctuary("BlueSanctuary", SanctuaryEffect.Sides.Blue, -9f);
-            Sanctuary("RedSanctuary", SanctuaryEffect.Sides.Red, 9f);
-            Pusher("BluePusher", EffectPusher.Sides.Blue, -10.6f);
-            Pusher("RedPusher", EffectPusher.Sides.Red, 10.6f);
-            return (arena, end, eyes);
         }
 
         // The managers every battle scene has, each with blank clips for its sounds.

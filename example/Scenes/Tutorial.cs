@@ -23,37 +23,12 @@ namespace Example
         // shield lessons, until a core falls and the end screen offers the way back to the main menu.
         static void RobotTutorial()
         {
-            Resources.Register("Prefabs/SupportOrbTaken", Effect("SupportOrbTaken"));
-            Managers();
-
-            var ground = Make("Ground").Add<BoxCollider>();
-            ground.tag = "Ground";
-            ground.size = new Vector3(14f, 0.5f, 26f);
-            ground.transform.position = new Vector3(0f, -0.25f, 0f);
-            Core("PlayerCore", -11.6f);
-            Core("EnemyCore", 11.6f);
-
-            var spawner = Make("ElementManager").Add<ElementSpawner>();
-            spawner.PlayerHolders = Holders("PlayerHolder", spawner.transform, -6.5f);
-            spawner.EnemyHolders = Holders("EnemyHolder", spawner.transform, 6.5f);
-            spawner.Elements = new[] { Element("Fire", SpellInfo.SpellType.FIRE), Element("Ice", SpellInfo.SpellType.ICE),
-                Element("Lightning", SpellInfo.SpellType.LIGHTNING) };
-
-            var player = BattleRig(new Vector3(0f, 0f, -8.5f));
+            // The support spawner is left enabled so that its start readies the support orbs; TutorialV2 turns it off
+            // until the support lesson.
+            var (spawner, player, eyes, support) = Field();
             var left = player.GetComponentInChildren<L_HandMovementV2>();
             var right = player.GetComponentInChildren<R_HandMovementV2>();
             var eye = OVRHandData.centerEye;
-            Make("2DSounds", eye, typeof(AudioSource)).GetComponent<AudioSource>().playOnAwake = false;
-            var eyes = (Make("LeftEye Flashbang", eye), Make("RightEye Flashbang", eye), Make("CenterEye Flashbang", eye));
-
-            // Left enabled so that its start readies the support orbs; TutorialV2 turns it off until the support lesson.
-            var support = Make("SupportManager").Add<SupportSpawner>();
-            support.baseOrb = SupportOrb();
-            support.icons = new Texture2D[5];
-            for (int i = 0; i < 5; i++) support.icons[i] = new Texture2D { name = "SupportIcon" + i };
-            support.yOffset = 3.5f;
-            support.size = new Vector2(3f, 0.75f);
-            support.spawnTimeRange = new Vector2(5f, 10f);
 
             var tutorial = Make("TutorialV2").Add<TutorialV2>();
             var end = tutorial.gameObject.Add<WinLoseLogic>();
@@ -100,7 +75,8 @@ namespace Example
             tutorial.TapInstruction = TutTapInstruction(left, right);
             tutorial.DiscardInstruction = TutDiscardInstruction();
 
-            TutEndScreens(end, tutorial, blueLight, player, back);
+            EndScreens(end, tutorial.RedLight, blueLight, tutorial.RedWallHealth, tutorial.BlueWallHealth, spawner, support, player);
+            end.buttonUI = back.gameObject;
             tutorial.SplitPlane = end.splitPlane.GetComponent<MeshRenderer>();
             tutorial.SplitPlane.enabled = false;
 
@@ -116,43 +92,6 @@ namespace Example
             AI(tutorial.RedWallHealth.GetComponent<WallHealthBarV2>());
             tutorial.actualAI = Object.FindObjectOfType<SimpleAI>();
             tutorial.TutAI = TutRobot(tutorial.actualAI.AIShieldPrefab);
-        }
-
-        // The end of the bout (WinLoseLogic), as the arena's: the lights over the result, the planes that close the lost
-        // half, the score screens that count up the score, the damage and the headshots, and the button back.
-        static void TutEndScreens(WinLoseLogic end, TutorialV2 tutorial, Light blueLight, GameObject player, GameButtonUI back)
-        {
-            end.winLight = LightPrefab("WinLight");
-            end.loseLight = LightPrefab("LoseLight");
-            end.bluePos = Make("BluePos");
-            end.bluePos.transform.position = new Vector3(0f, 0f, -6f);
-            end.redPos = Make("RedPos");
-            end.redPos.transform.position = new Vector3(0f, 0f, 6f);
-            end.enemyLight = tutorial.RedLight.gameObject;
-            end.playerLight = blueLight.gameObject;
-            end.splitPlane = Mesh("SplitPlane", null, new Vector3(0f, 3f, -0.01f));
-            end.splitPlaneEnemy = Mesh("SplitPlaneEnemy", null, new Vector3(0f, 3f, 0.01f));
-            end.walls = Mesh("Walls", null);
-            end.black_lambert = Blank();
-            end.redHealthDisplayer = tutorial.RedWallHealth;
-            end.blueHealthDisplayer = tutorial.BlueWallHealth;
-            end.winScoreScreen = ScoreScreen("WinScoreScreen", "WinText");
-            end.loseScoreScreen = ScoreScreen("LoseScoreScreen", "LoseText");
-            foreach (var side in new[] { "Win", "Lose" })
-            {
-                var dpm = Screen(side + "DpmScreen", "OuterRing", "InnerRing", "dpmText", "dpmValueText");
-                var damage = Screen(side + "DmgScreen", "OuterRing", "InnerRing", "DamageText", "DamageValueText");
-                var taken = Screen(side + "DmgTakenScreen", "OuterRing", "MiddleRing", "InnerRing", "DamageText", "DamageValueText");
-                var headshots = Screen(side + "HeadShotScreen", "OuterRing", "MiddleRing", "InnerRing", "HeadShotText", "HeadShotValueText");
-                if (side == "Win") (end.winDpmScreen, end.winDmgScreen, end.winDmgTakenScreen, end.winHeadShotScreen) = (dpm, damage, taken, headshots);
-                else (end.loseDpmScreen, end.loseDmgScreen, end.loseDmgTakenScreen, end.loseHeadShotScreen) = (dpm, damage, taken, headshots);
-            }
-            end.elementSpawner = tutorial.elementSpawner;
-            end.supportSpawner = tutorial.SupportManager;
-            end.gestureShield = player.GetComponentInChildren<GestureShield2>();
-            end.supportDisplay = player.GetComponentInChildren<SupportDisplay>();
-            end.ObjectsToShrinkToZero = new List<GameObject>();
-            end.buttonUI = back.gameObject;
         }
 
         // The robot guide, above the middle of the blue half: its body ("Player") with the head (its glow and light) and
