@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 // Components that act on their own in the battle: the old enemy's homing volleys, the grab-and-throw ball, the core's
-// effect pusher and the hovered button panel.
+// effect pusher, the hovered button panel and the flick example that counts the player's discards.
 public class ArenaComponentTests : Game
 {
     [Fact]
@@ -101,5 +101,35 @@ public class ArenaComponentTests : Game
         right.position += new Vector3(0f, 0f, -2f);
         Run(0.5f);
         Assert.Equal(1.5f, panel.transform.localScale.x, 2);
+    }
+
+    [Fact]
+    public void TheFlickExampleCountsThePlayersDiscardsAndGoesAfterThree()
+    {
+        Load("The Arena");
+        var left = Object.FindObjectOfType<L_HandMovementV2>();
+        FlickExampleScript example;
+        using (Engine.DeferAwake())
+        {
+            example = new GameObject("FlickExample").AddComponent<FlickExampleScript>();
+            new GameObject("RightHandAnchor", typeof(Animation)).transform.SetParent(example.transform, false);
+            example.GetComponentInChildren<Animation>().AddClip("FlickExample", 1f, true);
+            new GameObject("FireOrb").transform.SetParent(example.transform, false);
+            new GameObject("FlickText", typeof(TextMesh)).transform.SetParent(example.transform, false);
+            new GameObject("Stick").transform.SetParent(example.transform, false);
+            example.Initialize(left, Object.FindObjectOfType<R_HandMovementV2>());
+        }
+        var text = example.GetComponentInChildren<TextMesh>();
+        for (int flick = 1; flick <= 3; flick++)
+        {
+            left.GetHeldElements().Add(new GameObject("Orb"));
+            Run(0.1f);
+            Assert.Equal("Flick Example", text.text);
+            left.GetHeldElements().Clear();
+            Run(0.1f);
+            Assert.Equal("Flick Example\nTry it again!", text.text);
+        }
+        Run(0.6f);
+        Assert.True(example == null);
     }
 }
