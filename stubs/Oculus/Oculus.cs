@@ -192,7 +192,6 @@ public class OVRHapticsClip
         Count = Capacity;
     }
 
-    public void WriteSample(byte sample) { if (Count < Capacity) Samples[Count++] = sample; }
 }
 
 public class OVRGrabber : MonoBehaviour { }
@@ -203,7 +202,6 @@ public class OVRGrabbable : MonoBehaviour
     [NonSerialized] protected Collider m_grabbedCollider;
 
     public OVRGrabber grabbedBy => m_grabbedBy;
-    public bool isGrabbed => m_grabbedBy != null;
 
     protected virtual void Start() { }
     public virtual void GrabBegin(OVRGrabber hand, Collider grabPoint) { m_grabbedBy = hand; m_grabbedCollider = grabPoint; }

@@ -145,7 +145,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => Set(name, value);
         public float GetFloat(string name) => Get(name);
         public void SetTrigger(string name) => Set(name, 1f);
-        public void ResetTrigger(string name) => Set(name, 0f);
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {

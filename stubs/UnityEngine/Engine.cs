@@ -32,8 +32,6 @@ namespace UnityEngine
         internal static event Action FixedStep, AfterUpdate;
 
         public static void RegisterScene(string name, Action build) { if (!scenes.ContainsKey(name)) sceneOrder.Add(name); scenes[name] = build; }
-        public static int SceneIndex(string name) => sceneOrder.IndexOf(name);
-        public static string SceneName(int index) => sceneOrder[index];
 
         // Clears every object and all time, as a fresh start of the player.
         public static void Reset()
@@ -57,7 +55,6 @@ namespace UnityEngine
             if (!scenes.TryGetValue(name, out var build)) throw new ArgumentException($"Scene '{name}' is not registered.");
             foreach (var go in objects.Where(o => o.transform.parent == null && !o.dontDestroy).ToArray()) DestroyNow(go);
             ActiveScene = name;
-            Time.SceneLoaded();
             using (DeferAwake()) build();
         }
 
@@ -246,9 +243,8 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float timeSinceLevelLoad => time - levelLoadTime;
         public static int frameCount { get; private set; }
-        static float frameDelta, levelLoadTime;
+        static float frameDelta;
         internal static bool inFixedStep;
 
         internal static void BeginFrame(float dt)
@@ -259,10 +255,9 @@ namespace UnityEngine
             time += frameDelta;
             frameCount++;
         }
-        internal static void SceneLoaded() => levelLoadTime = time;
         internal static void Reset()
         {
-            time = unscaledTime = frameDelta = unscaledDeltaTime = levelLoadTime = 0f;
+            time = unscaledTime = frameDelta = unscaledDeltaTime = 0f;
             timeScale = 1f; fixedDeltaTime = 0.02f; frameCount = 0;
         }
     }

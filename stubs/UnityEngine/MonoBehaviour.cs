@@ -15,7 +15,6 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate) => invokes.Add((methodName, Time.time + time, repeatRate));
         public void CancelInvoke() => invokes.Clear();
         public void CancelInvoke(string methodName) => invokes.RemoveAll(i => i.method == methodName);
-        public bool IsInvoking(string methodName) => invokes.Exists(i => i.method == methodName);
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -24,7 +23,6 @@ namespace UnityEngine
             c.Advance();
             return c;
         }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) { routine.isDone = true; coroutines.Remove(routine); } }
         public void StopAllCoroutines() { foreach (var c in coroutines) c.isDone = true; coroutines.Clear(); }
 
         public static void print(object message) => Debug.Log(message);

@@ -135,16 +135,9 @@ namespace UnityEngine
             if (!obj) return;
             Engine.DestroyNow(obj);
         }
-        public static void DontDestroyOnLoad(Object target)
-        {
-            var go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go != null) go.transform.root.gameObject.dontDestroy = true;
-        }
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => Engine.LiveObjects().OfType<T>().ToArray();
-        public static Object FindObjectOfType(Type type) => Engine.LiveObjects().FirstOrDefault(type.IsInstanceOfType);
-        public static Object[] FindObjectsOfType(Type type) => Engine.LiveObjects().Where(type.IsInstanceOfType).ToArray();
     }
 
     public class ScriptableObject : Object

@@ -41,7 +41,6 @@ namespace UnityEngine
         public void SetVector(string name, Vector4 value) => properties[name] = value;
         public Texture GetTexture(string name) => Get<Texture>(name, null);
         public void SetTexture(string name, Texture value) => properties[name] = value;
-        public bool HasProperty(string name) => properties.ContainsKey(name);
     }
 
     public class Renderer : Behaviour
@@ -142,7 +141,6 @@ namespace UnityEngine.Events
     {
         readonly List<Action> listeners = new List<Action>();
         public void AddListener(Action call) => listeners.Add(call);
-        public void RemoveListener(Action call) => listeners.Remove(call);
         public void Invoke() { foreach (var l in listeners.ToArray()) l(); }
     }
 }

@@ -8,23 +8,15 @@ using System.Linq;
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public string name { get; internal set; }
-        public int buildIndex => Engine.SceneIndex(name);
-    }
-
     public static class SceneManager
     {
         public static void LoadScene(string sceneName) => Engine.LoadAtEndOfFrame(sceneName, null);
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(Engine.SceneName(sceneBuildIndex));
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
             var op = new AsyncOperation();
             Engine.LoadAtEndOfFrame(sceneName, op);
             return op;
         }
-        public static Scene GetActiveScene() => new Scene { name = Engine.ActiveScene };
     }
 }
 
@@ -92,14 +84,10 @@ namespace UnityEngine
         static void Set(string key, object value) { Prefs[key] = value; Save(); }
 
         public static bool HasKey(string key) => Prefs.ContainsKey(key);
-        public static void DeleteKey(string key) { if (Prefs.Remove(key)) Save(); }
-        public static void DeleteAll() { Prefs.Clear(); Save(); }
         public static void SetInt(string key, int value) => Set(key, value);
         public static void SetFloat(string key, float value) => Set(key, value);
-        public static void SetString(string key, string value) => Set(key, value);
         public static int GetInt(string key, int defaultValue = 0) => Prefs.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0f) => Prefs.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
-        public static string GetString(string key, string defaultValue = "") => Prefs.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
     }
 
     public enum KeyCode { None, Backspace, Space, Plus, Backslash, G, R, F1, F2 }
@@ -110,9 +98,7 @@ namespace UnityEngine
 
         /// <summary>The host's part: holds a key down (true) or lets it go (false).</summary>
         public static void SetKey(KeyCode key, bool pressed) { if (pressed) down.Add(key); else down.Remove(key); }
-        public static bool GetKey(KeyCode key) => down.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key) && !wasDown.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => !down.Contains(key) && wasDown.Contains(key);
         internal static void EndFrame() { wasDown.Clear(); wasDown.UnionWith(down); }
         internal static void Reset() { down.Clear(); wasDown.Clear(); }
     }
