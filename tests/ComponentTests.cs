@@ -513,11 +513,12 @@ public class EffectComponentTests : Game
         Assert.Equal(new Color(0.9f, 0.9f, 0.9f, 1f), material.color);
     }
 
-    // Every clip is blank in the stand-in, so what is heard is silence: the effect rests at its start height.
+    // In silence the effect rests at its start height; the music it listens to raises it.
     [Fact]
     public void AudioSpectrumListenerSetsTheEffectsDissolveHeightFromTheSpectrum()
     {
         MeshRenderer fx;
+        AudioSource music;
         using (Engine.DeferAwake())
         {
             fx = new GameObject("EngineGlow", typeof(MeshRenderer)).GetComponent<MeshRenderer>();
@@ -526,8 +527,19 @@ public class EffectComponentTests : Game
             listener.fxRenderer = fx;
             listener.startY = 0.3f;
             listener.height = 2f;
+            music = listener.GetComponent<AudioSource>();
+            music.playOnAwake = false;
         }
         Engine.Step(FrameTime);
         Assert.Equal(0.3f, fx.material.GetFloat("_DissolveY"));
+
+        var tone = AudioClip.Create("Tone", 48000, 1, 48000, false); // a second of 1500 Hz
+        var samples = new float[48000];
+        for (int i = 0; i < samples.Length; i++) samples[i] = (float)System.Math.Sin(2 * System.Math.PI * 1500 * i / 48000);
+        tone.SetData(samples, 0);
+        music.clip = tone;
+        music.Play();
+        Engine.Step(FrameTime);
+        Assert.InRange(fx.material.GetFloat("_DissolveY"), 0.31f, 0.33f);
     }
 }

@@ -32,6 +32,17 @@ public abstract class Game : IDisposable
 
     protected static void Run(float seconds) => Engine.Run(seconds, Example.Scenes.FrameTime);
 
+    // What the game logs (messages, errors, exceptions its scripts throw) while the action runs.
+    protected static string Logged(Action action)
+    {
+        var (console, log) = (Console.Out, new StringWriter());
+        Console.SetOut(log);
+        Engine.LogToConsole = true;
+        try { action(); }
+        finally { Engine.LogToConsole = false; Console.SetOut(console); }
+        return log.ToString();
+    }
+
     // Runs frames until the condition holds, at most the given time; true when it held.
     protected static bool RunUntil(Func<bool> condition, float seconds)
     {

@@ -71,6 +71,20 @@ public class SpellEffectTests : ArenaGame
         Assert.False(bystander.isKinematic);
     }
 
+    // A spell gone inside the wall's slowing field leaves it unannounced (no OnTriggerExit), so nothing fails.
+    [Fact]
+    public void ASpellThatLandsInAnIceWallsFieldEndsThereWithoutAnError()
+    {
+        Arena();
+        Cast(Type.ICE, Type.ICE, new Vector3(0f, 1.5f, 7.5f), new Vector3(0f, -3f, 1f));
+        Assert.True(RunUntil(() => GameObject.Find("IceWall(Clone)"), 2f));
+        var wall = GameObject.Find("IceWall(Clone)").transform;
+        var fire = Cast(Type.FIRE, Type.FIRE, wall.TransformPoint(new Vector3(0f, 1f, 0.5f)), Vector3.down * 3f);
+        Assert.DoesNotContain("Exception", Logged(() => { Assert.True(RunUntil(() => fire == null, 1f)); Run(0.1f); }));
+        Assert.True(wall);
+        Assert.Single(All("FireballSpill(Clone)"));
+    }
+
     [Fact]
     public void ASteamCloudPushesSpellsAwayAndBlindsTheAIWhileItLasts()
     {

@@ -55,7 +55,7 @@ public static class OVRInput
         (Button.SecondaryThumbstickRight, RawButton.RThumbstickRight, 0, 0),
     };
 
-    sealed class Pose { public Vector3 position, velocity, acceleration, angularVelocity; public Quaternion rotation = Quaternion.identity; }
+    sealed class Pose { public Vector3 velocity, acceleration, angularVelocity; }
 
     static RawButton buttons, before;
     static int changedInFrame;
@@ -68,7 +68,7 @@ public static class OVRInput
         Engine.ResetHooks += Reset;
     }
 
-    /// <summary>Releases every button and trigger and puts both controllers back at the origin.</summary>
+    /// <summary>Releases every button and trigger and stops both controllers.</summary>
     public static void Reset()
     {
         buttons = before = RawButton.None;
@@ -91,13 +91,13 @@ public static class OVRInput
         foreach (var (a, b) in Triggers)
             if ((axis & a) != 0) { SetButton(b, value > AxisAsButton); axes[a] = value; }
     }
-    /// <summary>Sets what is given of a Touch controller's pose and motion (in tracking space); the rest stays.</summary>
-    public static void SetController(Controller controller, Vector3? position = null, Quaternion? rotation = null,
-        Vector3? velocity = null, Vector3? acceleration = null, Vector3? angularVelocity = null)
+    /// <summary>Sets what is given of a Touch controller's motion (in tracking space); the rest stays. Its pose is the
+    /// rig's hand anchor, which the host or a test moves.</summary>
+    public static void SetController(Controller controller, Vector3? velocity = null, Vector3? acceleration = null, Vector3? angularVelocity = null)
     {
         foreach (var p in Poses(controller))
         {
-            p.position = position ?? p.position; p.rotation = rotation ?? p.rotation; p.velocity = velocity ?? p.velocity;
+            p.velocity = velocity ?? p.velocity;
             p.acceleration = acceleration ?? p.acceleration; p.angularVelocity = angularVelocity ?? p.angularVelocity;
         }
     }
@@ -137,8 +137,6 @@ public static class OVRInput
         return value;
     }
 
-    public static Vector3 GetLocalControllerPosition(Controller controllerType) => PoseOf(controllerType).position;
-    public static Quaternion GetLocalControllerRotation(Controller controllerType) => PoseOf(controllerType).rotation;
     public static Vector3 GetLocalControllerVelocity(Controller controllerType) => PoseOf(controllerType).velocity;
     public static Vector3 GetLocalControllerAcceleration(Controller controllerType) => PoseOf(controllerType).acceleration;
     public static Vector3 GetLocalControllerAngularVelocity(Controller controllerType) => PoseOf(controllerType).angularVelocity;

@@ -1,6 +1,8 @@
-// Stand-in for Unity's audio, kept as data: AudioClip (name, length, blank samples: the placeholder for missing
-// sounds), AudioSource (clip, volume, Play/Stop/PlayOneShot, isPlaying for the clip's length), AudioListener.
+// Stand-in for Unity's audio, kept as data: AudioClip (name, length, samples, blank for the missing sounds),
+// AudioSource (clip, volume, Play/Stop/PlayOneShot, isPlaying for the clip's length), AudioListener (the spectrum of what
+// the playing sources play).
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -24,6 +26,8 @@ namespace UnityEngine
             Array.Copy(buffer, 0, data, offsetSamples * channels, Math.Min(buffer.Length, data.Length - offsetSamples * channels));
             return true;
         }
+        // Sample i of a channel (the last one if the clip has fewer); silence outside the clip.
+        internal float Sample(int i, int channel) => i >= 0 && i < samples ? data[i * channels + Math.Min(channel, channels - 1)] : 0f;
     }
 
     public sealed class AudioSource : Behaviour
@@ -32,7 +36,8 @@ namespace UnityEngine
         public float volume = 1f;
         public bool loop;
         public bool playOnAwake = true;
-        [NonSerialized] float playingUntil = -1f;
+        [NonSerialized] float playingUntil = -1f, playStart, shotStart, shotVolume;
+        [NonSerialized] AudioClip playing, shot; // what Play started and the latest one-shot
 
         /// <summary>The last clip this source played, and at what volume (what a listener would have heard).</summary>
         public AudioClip lastPlayed { get; private set; }
@@ -42,17 +47,27 @@ namespace UnityEngine
         public void Play()
         {
             if (clip == null) return;
-            lastPlayed = clip; lastVolume = volume;
+            lastPlayed = playing = clip; lastVolume = volume; playStart = Time.time;
             playingUntil = loop ? float.PositiveInfinity : Time.time + clip.length;
         }
-        public void Stop() => playingUntil = -1f;
+        public void Stop() { playingUntil = -1f; playing = shot = null; }
         public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
         public void PlayOneShot(AudioClip clip, float volumeScale)
         {
             if (clip == null) return;
-            lastPlayed = clip; lastVolume = volume * volumeScale;
+            lastPlayed = shot = clip; lastVolume = shotVolume = volume * volumeScale; shotStart = Time.time;
             playingUntil = Math.Max(playingUntil, Time.time + clip.length);
         }
+        // What this source plays on a channel at time t: the clip Play started (looped or not) and the latest one-shot.
+        internal float Sample(float t, int channel) => !isPlaying ? 0f
+            : Sample(playing, playStart, volume, loop, t, channel) + Sample(shot, shotStart, shotVolume, false, t, channel);
+        static float Sample(AudioClip clip, float start, float volume, bool loop, float t, int channel)
+        {
+            if (clip == null || clip.samples == 0) return 0f;
+            int i = (int)Math.Floor((t - start) * clip.frequency);
+            return volume * clip.Sample(loop ? (i % clip.samples + clip.samples) % clip.samples : i, channel);
+        }
+
         internal override void OnLive(bool live) { if (live && playOnAwake) Play(); else if (!live) Stop(); }
 
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position) => PlayClipAtPoint(clip, position, 1f);
@@ -72,7 +87,28 @@ namespace UnityEngine
 
     public sealed class AudioListener : Behaviour
     {
-        // Every clip is blank, so the spectrum heard is silence.
-        public static void GetSpectrumData(float[] samples, int channel, FFTWindow window) => Array.Clear(samples, 0, samples.Length);
+        const int OutputRate = 48000;
+
+        /// <summary>The magnitudes of what the playing sources play from this moment, mixed at the output rate over twice as
+        /// many samples as bins: a plain discrete Fourier transform, with a rectangular window whatever the one asked.</summary>
+        public static void GetSpectrumData(float[] samples, int channel, FFTWindow window)
+        {
+            int n = samples.Length * 2;
+            var sources = Object.FindObjectsOfType<AudioSource>().Where(s => s.isActiveAndEnabled && s.isPlaying).ToArray();
+            var mix = new float[n];
+            for (int j = 0; j < n; j++)
+                foreach (var source in sources) mix[j] += source.Sample(Time.time + (float)j / OutputRate, channel);
+            for (int k = 0; k < samples.Length; k++)
+            {
+                double re = 0, im = 0;
+                for (int j = 0; j < n; j++)
+                {
+                    double angle = 2 * Math.PI * k * j / n;
+                    re += mix[j] * Math.Cos(angle);
+                    im -= mix[j] * Math.Sin(angle);
+                }
+                samples[k] = (float)(Math.Sqrt(re * re + im * im) / n);
+            }
+        }
     }
 }

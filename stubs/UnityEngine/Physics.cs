@@ -368,8 +368,9 @@ namespace UnityEngine
 
             var before = touching;
             touching = now;
-            foreach (var pair in before)
-                if (!now.TryGetValue(pair.Key, out var still) || still.trigger != pair.Value.trigger) Notify(pair.Value, "Exit");
+            foreach (var pair in before) // a pair whose collider was destroyed (with its object or alone) ends unannounced
+                if ((!now.TryGetValue(pair.Key, out var still) || still.trigger != pair.Value.trigger) && !pair.Value.a.destroyed && !pair.Value.b.destroyed)
+                    Notify(pair.Value, "Exit");
             foreach (var pair in now)
                 Notify(pair.Value, before.TryGetValue(pair.Key, out var had) && had.trigger == pair.Value.trigger ? "Stay" : "Enter");
         }
