@@ -214,6 +214,94 @@ public class HandTests : ArenaGame
         Assert.True(tip == null);
     }
 
+    [Fact]
+    public void TwoOverloadsHeldDoNotFuseButThrownToOnePointTheyDo()
+    {
+        StartMatch(4);
+        Combine(Orb("Lightning", 0), Orb("Lightning", 1));
+        var spells = new[] { Held(LeftHand), Held(RightHand) };
+        Assert.All(spells, s => Assert.Equal("Overload(Clone)", s.name));
+        Together();
+        Run(0.5f);
+        Rest(Left, 1.7f);
+        Rest(Right, 1.7f);
+        Run(0.3f);
+        Assert.Null(GameObject.Find("BigOverload(Clone)"));
+        Assert.Equal(spells, new[] { Held(LeftHand), Held(RightHand) });
+
+        var meet = new Vector3(0f, 3f, -4.5f);
+        var velocities = spells.Select(s => Aim(s.transform.position, meet, 0.4f) / BallBehaviour.Velocity_Boost).ToArray();
+        foreach (var rise in new[] { 0.7f, 1f, 0f }) // both hands swing together
+        {
+            SetController(Controller.LTouch, velocity: velocities[0] * rise);
+            SetController(Controller.RTouch, velocity: velocities[1] * rise);
+            Engine.Step(Frame);
+        }
+        Assert.Empty(LeftHand.GetHeldElements());
+        Assert.Empty(RightHand.GetHeldElements());
+        Assert.True(RunUntil(() => GameObject.Find("BigOverload(Clone)"), 1f));
+        Assert.True(spells[0] == null && spells[1] == null);
+    }
+
+    [Fact]
+    public void AMergeInRangeGoesOnWhileAnEnemyOverloadAndAFingerPassThroughAHeldOrb()
+    {
+        StartMatch(4);
+        var fire = Take(Left, Orb("Fire"));
+        Take(Right, Orb("Ice"));
+        Left.localPosition = new Vector3(-0.15f, 1.2f, 0.4f); // the orbs overlap, not yet together
+        Right.localPosition = new Vector3(0.15f, 1.2f, 0.4f);
+        Left.rotation = Right.rotation = Quaternion.identity;
+        Assert.True(RunUntil(() => GameObject.Find("CombinationHeader(Clone)"), 1f));
+        var header = GameObject.Find("CombinationHeader(Clone)"); // gone if the merge in range were broken
+
+        var enemy = Object.Instantiate(BallManager.GetInstance().Overload, fire.transform.position + Vector3.up, Quaternion.identity).GetComponent<BallBehaviour>();
+        enemy.transform.localScale = Vector3.one * 0.3f;
+        enemy.IsRedOrb = true;
+        enemy.OwnerTag = "Enemy";
+        enemy.Throw(Vector3.down * 3f, LayerMask.NameToLayer("Red Orbs"), false, true);
+        Run(0.3f);
+        Assert.True(enemy.transform.position.y < fire.transform.position.y - 0.5f);
+        var (rest, inside) = (Right.position, fire.transform.position);
+        for (int i = 1; i <= 60; i++) // the other hand's finger slowly into the orb and out, the orbs still overlapping
+        {
+            Right.position = Vector3.Lerp(rest, inside, 1f - Mathf.Abs(i - 30) / 30f);
+            Engine.Step(Frame);
+        }
+        Assert.True(header);
+
+        Together();
+        Assert.True(RunUntil(() => GameObject.Find("CombinationHeader(Clone)/Percentage")?.GetComponent<TextMesh>().text == "Combination Complete", 3f));
+        Run(0.2f);
+        Assert.Equal("Explosiveball(Clone)", Held(LeftHand).name);
+    }
+
+    [Fact]
+    public void ASpellThroughTheAIsHeadHitsHarderAndTheEndScreenCountsTheHeadshot()
+    {
+        StartMatch(4);
+        Combine(Orb("Fire", 0), Orb("Fire", 1));
+        var spell = Held(RightHand);
+        Swing(Right, Aim(spell.transform.position, new Vector3(0f, 2f, 11.4f), 0.8f));
+        Assert.True(RunUntil(() => spell == null, 2f));
+        Assert.Equal("85", Health("Red"));
+        Object.FindObjectOfType<ArenaLogic>().BlueTakeDamage(100);
+        Assert.True(RunUntil(() => GameObject.Find("HeadShotValueText")?.GetComponent<TextMesh>().text == "1\n", 30f));
+    }
+
+    [Fact]
+    public void APlasmaThrownByHandLandsByTheEnemyCoreAndItsDetonationHurtsIt()
+    {
+        StartMatch(4);
+        Combine(Orb("Fire", 0), Orb("Lightning", 0));
+        var plasma = Held(RightHand).GetComponent<ConcentratedPlasma>();
+        Swing(Right, Aim(plasma.transform.position, new Vector3(0f, 0.3f, 10.5f), 1.2f));
+        Assert.True(RunUntil(() => plasma.plasmaLanded, 2f));
+        Assert.InRange(plasma.transform.position.z, 9.5f, 11.4f);
+        Assert.Equal("100", Health("Red"));
+        Assert.True(RunUntil(() => Health("Red") != "100", 5f));
+    }
+
     // The support display's shape of each buff.
     static readonly Dictionary<BaseModifier.ModType, string> Shapes = new()
     {
@@ -288,6 +376,7 @@ public class HandTests : ArenaGame
         }
         Assert.Contains("PRIMITIVES CANNOT\nBE THROWN", shown);
         Assert.Contains("CANNOT THROW\nPRIMITIVE TYPES", shown);
+        Assert.Contains("MERGE BEFORE\nTHROWING", shown); // the alert's own message, every third time
         Assert.Same(fire, Held(RightHand));
         Assert.False(fire.GetComponent<BallBehaviour>().IsShot());
 
@@ -303,6 +392,7 @@ public class HandTests : ArenaGame
             Run(0.3f);
         }
         Assert.Contains("ORB ALREADY\nIN PALM", shown);
+        Assert.Contains("ONE ORB\nPER HAND", shown);
         Assert.Same(fire, Held(RightHand));
         Assert.Equal("Blue Orbs", LayerMask.LayerToName(ice.layer));
     }

@@ -122,17 +122,18 @@ public class NetworkTests : Game
         Play(0.1f);
     }
 
-    // Host and join, then ready on both (the partner presses Ready 9 s after its start), until the match is on.
-    static void StartMatch()
+    // Host (or join), then ready on both (the partner presses Ready at a set time), until the match is on.
+    static void StartMatch(string lobbyButton = "HostButton")
     {
-        Push("HostButton");
+        Push(lobbyButton);
         Push("ReadyButton");
         Assert.True(Play(20f, () => !Find("Hover")), "the match did not start");
         Play(1f); // the orbs rise onto the pedestals
     }
 
-    static GameObject[] BlueOrbs() => UnityEngine.Object.FindObjectsOfType<BallMerge>().Select(m => m.gameObject)
-        .Where(o => o.GetComponent<BallBehaviour>().IsBlueOrb).OrderBy(o => o.transform.position.x).ToArray();
+    // The element orbs on this player's side: blue for the host, red for the one who joined.
+    static GameObject[] OwnOrbs() => UnityEngine.Object.FindObjectsOfType<BallMerge>().Select(m => m.gameObject)
+        .Where(o => o.GetComponent<BallBehaviour>().IsBlueOrb == Head.z < 0f).OrderBy(o => o.transform.position.x).ToArray();
 
     // Points the hand at the orb, palm down and away from the face, and takes it with the index trigger.
     static void Take(Transform hand, RawButton trigger, GameObject orb)
@@ -148,10 +149,10 @@ public class NetworkTests : Game
     }
 
     // Takes two orbs that make a spell that does damage, brings them together until they merge, and throws the left
-    // hand's spell at the red core with a swing; returns the spell's name.
+    // hand's spell at the other side's core with a swing; returns the spell's name.
     static string ThrowSpell()
     {
-        var orbs = BlueOrbs();
+        var orbs = OwnOrbs();
         Assert.Equal(5, orbs.Length);
         var fire = orbs.Where(o => o.name == "Fire(Clone)").ToArray();
         var lightning = orbs.Where(o => o.name == "Lightning(Clone)").ToArray();
@@ -159,7 +160,7 @@ public class NetworkTests : Game
         var (first, second) = (pair.First(), pair.Last());
         Take(Right, RawButton.RIndexTrigger, first);
         Take(Left, RawButton.LIndexTrigger, second);
-        Left.position = Right.position = Head + new Vector3(0f, -0.4f, 0.3f);
+        Left.position = Right.position = Head + OVRHandData.centerEye.rotation * new Vector3(0f, -0.4f, 0.3f);
         Left.rotation = Right.rotation = Quaternion.identity;
         Assert.True(Play(3f, () => Left.GetComponent<L_HandMovementV2>().HoldingSpell), "the orbs did not merge");
         var spell = (GameObject)Left.GetComponent<L_HandMovementV2>().GetHeldElements()[0];
@@ -212,7 +213,7 @@ public class NetworkTests : Game
 
         // Both sides' pedestals took their orbs from the same seed: each element is first met at the same place.
         Play(1f);
-        var orbs = BlueOrbs();
+        var orbs = OwnOrbs();
         Assert.Equal(5, orbs.Length);
         foreach (var element in orbs.Select(o => o.name).Distinct())
         {
@@ -238,6 +239,18 @@ public class NetworkTests : Game
         var flight = partner.Places(spell).SkipWhile(p => p.z < -7f).ToArray();
         Assert.True(flight.Length >= 3, partner.Output);
         for (int i = 1; i < flight.Length && flight[i].z <= 0f; i++) Assert.True(flight[i].z > flight[i - 1].z, partner.Output);
+    }
+
+    [Fact]
+    public void TheOneWhoJoinedMergesAndThrowsOnTheRedSide()
+    {
+        FreshPorts();
+        var shows = Spells.SelectMany(s => new[] { "--show", s + "(Clone)" });
+        using var partner = new Partner(35f, new[] { "--press", "HostButton@0.5", "--press", "ReadyButton@12" }.Concat(shows).ToArray());
+        Load("Network 2");
+        StartMatch("JoinButton");
+        var spell = ThrowSpell();
+        Assert.True(Play(3f, () => partner.Places(spell).Any(p => p.z < 0f)), partner.Output);
     }
 
     [Fact]

@@ -122,9 +122,9 @@ public class SpellEffectTests : ArenaGame
     public void TwoOverloadsThatMeetFuseIntoABigOneThatHitsHarder()
     {
         Arena();
-        var meet = new Vector3(0f, 2.5f, 6f);
-        var a = Cast(Type.LIGHTNING, Type.LIGHTNING, new Vector3(-1f, 2.5f, 4f), Aim(new Vector3(-1f, 2.5f, 4f), meet, 0.2f));
-        var b = Cast(Type.LIGHTNING, Type.LIGHTNING, new Vector3(1f, 2.5f, 4f), Aim(new Vector3(1f, 2.5f, 4f), meet, 0.2f));
+        var meet = new Vector3(2f, 2.5f, 6f); // beside the AI's head
+        var a = Cast(Type.LIGHTNING, Type.LIGHTNING, new Vector3(1f, 2.5f, 4f), Aim(new Vector3(1f, 2.5f, 4f), meet, 0.2f));
+        var b = Cast(Type.LIGHTNING, Type.LIGHTNING, new Vector3(3f, 2.5f, 4f), Aim(new Vector3(3f, 2.5f, 4f), meet, 0.2f));
         Assert.True(RunUntil(() => GameObject.Find("BigOverload(Clone)"), 0.5f));
         var big = GameObject.Find("BigOverload(Clone)").GetComponent<BallBehaviour>();
         Engine.Step(Frame);
@@ -216,6 +216,6 @@ public class SpellEffectTests : ArenaGame
         var plasma = Cast(Type.FIRE, Type.LIGHTNING, new Vector3(0f, 1.5f, 10f), Vector3.up * 8f, new DistanceDamageModifier());
         Assert.True(RunUntil(() => plasma.GetComponent<ConcentratedPlasma>().plasmaLanded, 3f));
         Run(5f);
-        Assert.Equal("88", Health("Red")); // 7 as a plain one, x 2.5 per second flown after the buff woke (0.7 s)
+        Assert.Equal("87", Health("Red")); // 7 as a plain one, x 2.5 per second flown after the buff woke (0.8 s)
     }
 }

@@ -32,6 +32,7 @@ namespace Example
             end.buttonUI = back.gameObject;
 
             AI(arena.RedWallHealth.GetComponent<WallHealthBarV2>());
+            Head(Object.FindObjectOfType<SimpleAI>().transform, HeadshotModifier.Sides.Not_Mine);
         }
 
         // What every scene played in the arena has: the managers, the ground, both cores, the pedestals with their
@@ -58,6 +59,7 @@ namespace Example
             var eye = OVRHandData.centerEye;
             Make("2DSounds", eye, typeof(AudioSource)).GetComponent<AudioSource>().playOnAwake = false;
             var eyes = (Make("LeftEye Flashbang", eye), Make("RightEye Flashbang", eye), Make("CenterEye Flashbang", eye));
+            Head(eye, HeadshotModifier.Sides.Mine);
 
             var support = Make("SupportManager").Add<SupportSpawner>();
             support.baseOrb = SupportOrb();

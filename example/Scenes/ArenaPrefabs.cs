@@ -41,6 +41,7 @@ namespace Example
             orb.GetComponent<Rigidbody>().useGravity = false;
             orb.Add<BallBounce>();
             var merge = orb.Add<BallMerge>();
+            merge.enabled = false; // until a hand picks the orb (BallMerge.Enable)
             merge.CombinationHeader1 = Engine.Prefab("CombinationHeader");
             Make("Percentage", merge.CombinationHeader1.transform, typeof(TextMesh));
             Make("Output", merge.CombinationHeader1.transform, typeof(TextMesh));
@@ -124,6 +125,9 @@ namespace Example
             balls.Explosiveball = SpellOrb("Explosiveball", Type.EXPLOSIVE_BALL, 5);
             balls.Plasmaball = SpellOrb("Plasmaball", Type.PLASMA_BALL, 5);
             balls.Plasmaball.Add<ConcentratedPlasma>();
+            // Its collider is small, as its ball is (ConcentratedPlasma): Throw scales it to 1.8, so a thrown one is the size
+            // of the other thrown spells.
+            balls.Plasmaball.GetComponent<SphereCollider>().radius = 0.08f;
             Mesh("InnerBall", Mesh("Ball", balls.Plasmaball.transform).transform);
             var ring = Make("Ring", balls.Plasmaball.transform).Add<ParticleSystem>();
             ring.playOnAwake = false;

@@ -32,6 +32,7 @@ namespace Example
             net.leftHand = space.Find("LeftHandAnchor").gameObject;
             net.rightHand = space.Find("RightHandAnchor").gameObject;
             net.ctrCube = Mesh("OpponentHead", null);
+            Head(net.ctrCube.transform, HeadshotModifier.Sides.Not_Mine);
             net.leftCube = Mesh("OpponentLeftHand", null);
             net.rightCube = Mesh("OpponentRightHand", null);
             (net.leftCanvas, net.rightCanvas, net.ctrCanvas) = eyes;

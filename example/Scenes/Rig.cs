@@ -52,11 +52,12 @@ namespace Example
                 var spell = Make("SpellPosition", model, typeof(BallSnatchProxy)).Add<SphereCollider>();
                 spell.radius = 0.05f;
                 spell.isTrigger = true;
+                spell.gameObject.layer = LayerMask.NameToLayer("Mergable Element Orbs");
                 Make("Holder", Make("HandPivot", model).transform).transform.localScale = new Vector3(0.3f, 0.3f, 0.3f);
                 hand.gameObject.Add<BallSnatch>();
                 hand.layerMask = LayerMask.GetMask("Blue Orbs", "Red Orbs");
-                hand.PickErrorPrefab = Alert("PickAlert", a => a.IsPickAlert = true);
-                hand.ThrowErrorPrefab = Alert("ThrowAlert", a => { });
+                hand.PickErrorPrefab = Alert("PickAlert", a => a.IsPickAlert = true, "ONE ORB\nPER HAND");
+                hand.ThrowErrorPrefab = Alert("ThrowAlert", a => { }, "MERGE BEFORE\nTHROWING");
             }
 
             var support = Make("SupportDisplay", right.transform).Add<SupportDisplay>();
@@ -79,7 +80,7 @@ namespace Example
 
             left.leftPalm = left.transform.Find("Palm");
             right.rightPalm = right.transform.Find("Palm");
-            left.MergeErrorPrefab = Alert("MergeAlert", a => a.IsMergeAlert = true);
+            left.MergeErrorPrefab = Alert("MergeAlert", a => a.IsMergeAlert = true, "'MERGE' COMMAND\nFAILED");
             right.CombinationTipPrefab = Engine.Prefab("CombinationTip");
             right.CombinationTipPrefab.Add<ShowCombinationTip>();
             Make("Tip", right.CombinationTipPrefab.transform, typeof(TextMesh)).GetComponent<TextMesh>().text = "Combination";
@@ -93,7 +94,7 @@ namespace Example
             var shield = Shield("Shield", "PlayerShield");
             var effect = shield.Add<ShieldEffect2>();
             effect.ShieldStatusPrefab = ShieldStatus("ShieldStatus");
-            effect.ShieldAlertPrefab = Alert("ShieldAlert", a => a.IsShieldAlert = true);
+            effect.ShieldAlertPrefab = Alert("ShieldAlert", a => a.IsShieldAlert = true, "SHIELD: SPREAD\nYOUR HANDS");
             effect.BlueActivatedColor = new Color(0.3f, 0.8f, 1f);
             effect.RedActivatedColor = new Color(1f, 0.3f, 0.3f);
             return shield;
@@ -130,16 +131,28 @@ namespace Example
         }
 
         // An alert panel: background and left bar, the alert text, the message text; a ThrowAlert of the given kind
-        // unless it is HealthDisplayV2's (kind null).
-        static GameObject Alert(string name, System.Action<ThrowAlert> kind)
+        // unless it is HealthDisplayV2's (kind null), with the message of its kind that it shows every third time.
+        static GameObject Alert(string name, System.Action<ThrowAlert> kind, string message = "")
         {
             var alert = Engine.Prefab(name);
             if (kind != null) kind(alert.Add<ThrowAlert>());
             Mesh("Background", alert.transform);
             Mesh("Left", alert.transform);
             Make("Alert", alert.transform, typeof(TextMesh));
-            Make("Message", alert.transform, typeof(TextMesh));
+            Make("Message", alert.transform, typeof(TextMesh)).GetComponent<TextMesh>().text = message;
             return alert;
+        }
+
+        // Where spells meet a head (HeadshotModifier): the opponent's (Not_Mine) counts the player's headshots, the player's
+        // own (Mine) makes the opponent's spells hit harder.
+        static void Head(Transform head, HeadshotModifier.Sides side)
+        {
+            var area = Make("Headshot", head).Add<SphereCollider>();
+            area.radius = 0.2f;
+            area.isTrigger = true;
+            var headshot = area.gameObject.Add<HeadshotModifier>();
+            headshot.side = side;
+            headshot.HeadshotEffect = Effect("HeadshotEffect");
         }
 
         // Blank art: an object drawn with a blank material; an effect that only plays particles.

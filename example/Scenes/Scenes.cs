@@ -13,13 +13,22 @@ namespace Example
         // children), the menu's panels, the VR buttons with the fingers that press them, the cores and the shields.
         static readonly (int, string)[] ProjectLayers = { (8, "Blue Orbs"), (9, "Red Orbs"), (10, "Mergable Element Orbs"),
             (11, "Blue Orbs Special"), (12, "Menu Panels"), (13, "Buttons"), (14, "Red Orbs Special"), (15, "PlayerCore"),
-            (16, "EnemyCore"), (17, "PlayerShield"), (18, "EnemyShield") };
+            (16, "EnemyCore"), (17, "PlayerShield"), (18, "EnemyShield"), (19, "Mergable Element Orbs Special") };
+
+        // The layer collision matrix: one side's orbs pass through each other; an orb in a hand meets the other hand's
+        // orb and the hands' SpellPosition (on its layer), not what lies around (the heads, the pushers' fields), the
+        // fingers, the VR buttons nor the orbs and spells of either side; two spells held do not fuse (their
+        // SpellCombiners), two thrown do.
+        static readonly (string, string)[] IgnoredLayerPairs = { ("Blue Orbs", "Blue Orbs"), ("Red Orbs", "Red Orbs"),
+            ("Mergable Element Orbs", "Default"), ("Mergable Element Orbs", "Buttons"), ("Mergable Element Orbs", "Blue Orbs"),
+            ("Mergable Element Orbs", "Red Orbs"), ("Mergable Element Orbs", "Blue Orbs Special"),
+            ("Mergable Element Orbs", "Red Orbs Special"), ("Mergable Element Orbs Special", "Mergable Element Orbs Special") };
 
         public static void Register()
         {
             foreach (var (number, layer) in ProjectLayers) Engine.Layers[number] = layer;
-            foreach (var side in new[] { "Blue Orbs", "Red Orbs" })   // one side's orbs pass through each other
-                Physics.IgnoreLayerCollision(LayerMask.NameToLayer(side), LayerMask.NameToLayer(side));
+            foreach (var (one, other) in IgnoredLayerPairs)
+                Physics.IgnoreLayerCollision(LayerMask.NameToLayer(one), LayerMask.NameToLayer(other));
 
             Engine.RegisterScene("Splash", Splash);
             Engine.RegisterScene("MainMenu", MainMenu);

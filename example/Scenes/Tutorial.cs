@@ -31,6 +31,7 @@ namespace Example
             var eye = OVRHandData.centerEye;
 
             var tutorial = Make("TutorialV2").Add<TutorialV2>();
+            Make("Game Logic"); // found by the scripts shared with the arena (HeadshotModifier), without its ArenaLogic
             var end = tutorial.gameObject.Add<WinLoseLogic>();
             var buttons = tutorial.gameObject.Add<GameButtonLogic>();
             buttons.black_fade = Engine.Prefab("BlackFade");
@@ -105,6 +106,7 @@ namespace Example
             var head = Make("Enemy_01", body).transform;
             Mesh("Enemy_01", head);
             Make("Point Light", head, typeof(Light)).GetComponent<Light>().range = 3f;
+            Head(head, HeadshotModifier.Sides.Not_Mine);
             foreach (var (side, x) in new[] { ("Left", 0.6f), ("Right", -0.6f) })
             {
                 var hand = Make(side, body).transform;

@@ -1,7 +1,7 @@
 // Plain stand-in for Unity's physics, written from the game's scripts' calls: rigidbodies moved by velocity, gravity and
 // AddForce; sphere and box colliders (boxes oriented by their transform's rotation) raising trigger and collision messages,
 // with a push-out response; overlap, ray and sphere-cast queries. Left out: rotation dynamics, friction, bounce, mesh and
-// capsule colliders, continuous collision detection, sleeping and the layer collision matrix (all layers collide).
+// capsule colliders, continuous collision detection and sleeping.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -180,8 +180,8 @@ namespace UnityEngine
             Engine.ResetHooks += () => { colliders.Clear(); bodies.Clear(); touching.Clear(); ignoredLayers.Clear(); gravity = defaultGravity; };
         }
 
-        // The layer collision matrix of the project settings, which the host fills: solid contacts between ignored
-        // layers are skipped.
+        // The layer collision matrix of the project settings, which the host fills: contacts, solid or trigger, between
+        // ignored layers are skipped.
         static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
         {
@@ -351,7 +351,7 @@ namespace UnityEngine
                     bool dynA = ra is object && ra.Dynamic, dynB = rb is object && rb.Dynamic;
                     if (!trigger && !dynA && !dynB) continue;
                     int la = cols[i].gameObject.layer, lb = cols[j].gameObject.layer;
-                    if (!trigger && ignoredLayers.Contains((Math.Min(la, lb), Math.Max(la, lb)))) continue;
+                    if (ignoredLayers.Contains((Math.Min(la, lb), Math.Max(la, lb)))) continue;
                     if (!Near(shapes[i], shapes[j], Skin)) continue;
                     float depth = Penetration(shapes[i], shapes[j], out var n);
                     if (depth < (trigger ? 0f : -Skin)) continue;

@@ -397,11 +397,11 @@ public class BallMerge : MonoBehaviour {
 
             return;
         }
-        otherBallObject = other.transform;
         if (other.GetComponent<BallMerge>() == null) {
             Debug.Log("Error with game object:" + other.name);
             return;
         }
+        otherBallObject = other.transform;
         otherBallHolder = otherBallObject.GetChild(0);
         isDoingMerge = false;
         isCheckingForMerging = true;
