@@ -89,16 +89,17 @@ public abstract class ArenaGame : Game
 
     protected static Controller Touch(Transform hand) => hand == Left ? Controller.LTouch : Controller.RTouch;
 
-    // A swing whose speed rises over two frames; the spell leaves with the hand's velocity times BallBehaviour's boost.
-    protected static void Swing(Transform hand, Vector3 spellVelocity)
+    // A swing whose speed rises over two frames; the spell leaves with the hand's velocity times BallBehaviour's boost;
+    // several hands may swing together.
+    protected static void Swing(Transform hand, Vector3 spellVelocity) => Swing((hand, spellVelocity));
+    protected static void Swing(params (Transform hand, Vector3 spellVelocity)[] swings)
     {
-        var velocity = spellVelocity / BallBehaviour.Velocity_Boost;
-        SetController(Touch(hand), velocity: velocity * 0.7f);
-        Engine.Step(Frame);
-        SetController(Touch(hand), velocity: velocity);
-        Engine.Step(Frame);
-        SetController(Touch(hand), velocity: Vector3.zero);
-        Engine.Step(Frame);
+        foreach (var rise in new[] { 0.7f, 1f, 0f })
+        {
+            foreach (var (hand, spellVelocity) in swings)
+                SetController(Touch(hand), velocity: spellVelocity / BallBehaviour.Velocity_Boost * rise);
+            Engine.Step(Frame);
+        }
     }
 
     // The velocity that takes a body from one point to another in the given time under full gravity.
@@ -230,13 +231,7 @@ public class HandTests : ArenaGame
         Assert.Equal(spells, new[] { Held(LeftHand), Held(RightHand) });
 
         var meet = new Vector3(0f, 3f, -4.5f);
-        var velocities = spells.Select(s => Aim(s.transform.position, meet, 0.4f) / BallBehaviour.Velocity_Boost).ToArray();
-        foreach (var rise in new[] { 0.7f, 1f, 0f }) // both hands swing together
-        {
-            SetController(Controller.LTouch, velocity: velocities[0] * rise);
-            SetController(Controller.RTouch, velocity: velocities[1] * rise);
-            Engine.Step(Frame);
-        }
+        Swing((Left, Aim(spells[0].transform.position, meet, 0.4f)), (Right, Aim(spells[1].transform.position, meet, 0.4f)));
         Assert.Empty(LeftHand.GetHeldElements());
         Assert.Empty(RightHand.GetHeldElements());
         Assert.True(RunUntil(() => GameObject.Find("BigOverload(Clone)"), 1f));
