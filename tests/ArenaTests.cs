@@ -223,4 +223,16 @@ public class ArenaTests : Game
         // The first two pairs took four of the five elements, the row refilled and the third pair took two of it.
         Assert.Equal(3, Orbs.Count(o => o.info.type <= SpellInfo.SpellType.LIGHTNING && o.transform.position.z > 0f));
     }
+
+    // The AI slams its Spark Flash down into its own sanctuary (seed 8 brings one within seconds) while the player holds still.
+    [Fact]
+    public void TheAIsSparkFlashIsNotCountedAsAThrowOfThePlayer()
+    {
+        Random.InitState(8);
+        MyRandom.InitState(8);
+        StartHardMatch();
+        Assert.True(RunUntil(() => Orbs.Count(o => o.IsShot() && o.info.type == SpellInfo.SpellType.SPARK_FLASH) == 2, 10f));
+        foreach (var key in new[] { "Throws1", "Throws2", "Throws3" })
+            Assert.Equal(0, PlayerPrefs.GetInt(key));
+    }
 }

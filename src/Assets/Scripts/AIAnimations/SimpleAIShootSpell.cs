@@ -32,7 +32,7 @@ public class SimpleAIShootSpell : StateMachineBehaviour
         spell1.layer = LayerMask.NameToLayer("Red Orbs");
         spell1.transform.SetParent(null, true);
         BallBehaviour orb = spell1.GetComponent<BallBehaviour>();
-        orb.Throw(new Vector3(0, -1, 0), LayerMask.NameToLayer("Red Orbs"), false, false);
+        orb.Throw(new Vector3(0, -1, 0), LayerMask.NameToLayer("Red Orbs"), false, true);
       });
       s.Append(leftHand.DOLocalMove(new Vector3(1.2f, 0, -1.5f), 0.5f * divisor, false));
       s.Insert(1.1f * divisor, leftHand.DOLocalRotate(new Vector3(0, 0, 0), 0.5f * divisor, RotateMode.Fast));
