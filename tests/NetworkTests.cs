@@ -254,6 +254,21 @@ public class NetworkTests : Game
     }
 
     [Fact]
+    public void ASpellThrownAsItAppearsSendsItsFlightOnlyOnceThePartnerHasIt()
+    {
+        FreshPorts();
+        using var partner = new Partner(25f, "--press", "JoinButton@0.5", "--press", "ReadyButton@9", "--show", "BigOverload(Clone)");
+        Load("Network 2");
+        StartMatch();
+        // As two Overloads that meet make a big one: thrown in the frame it appears, before the partner confirms its spawn.
+        var big = Find("NetworkManager").GetComponent<MyNetworkManager>().networkSpawnables.First(s => s.name == "BigOverload");
+        var spell = UnityEngine.Object.Instantiate(big, Head + new Vector3(0f, -0.4f, 1f), Quaternion.identity);
+        spell.GetComponent<BallBehaviour>().Throw(new Vector3(0f, 0.05f, 1f), LayerMask.NameToLayer("Blue Orbs"), true, false);
+        Assert.DoesNotContain("Exception", Logged(() => Play(1f)));
+        Assert.True(partner.Places("BigOverload(Clone)").Length >= 2, partner.Output);
+    }
+
+    [Fact]
     public void DamageOnOneSideShowsOnTheOther()
     {
         FreshPorts();

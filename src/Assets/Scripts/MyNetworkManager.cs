@@ -676,7 +676,10 @@ public class MyNetworkManager : NetworkManager
 	}
 
 	public void NetworkRigidbodyUpdate(GameObject go, bool updateRotation = false) {
+		if (partner == null || !networkObjectsTopeng.ContainsKey(go.GetInstanceID())) return;
+
 		int id = networkObjectsTopeng[go.GetInstanceID()];
+		if (!networkIDRelation.ContainsKey(id)) return;
 
 		NetworkWriter writer = new NetworkWriter();
 		writer.StartMessage((short)NetworkID.RIGIDBODY_UPDATE);
