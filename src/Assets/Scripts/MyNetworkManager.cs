@@ -1014,6 +1014,10 @@ public class MyNetworkManager : NetworkManager
 			return;
 		}
 
+		if (!networkObjects[id]) {
+			return;
+		}
+
 		int childID = msg.reader.ReadInt32();
 		bool updateRotation = msg.reader.ReadBoolean();
 		bool updateScale = msg.reader.ReadBoolean();
@@ -1077,6 +1081,14 @@ public class MyNetworkManager : NetworkManager
 	void SyncRigidbody(NetworkMessage msg) {
 		int id = msg.reader.ReadInt32();
 
+		if (!networkObjects.ContainsKey(id)) {
+			return;
+		}
+
+		if (!networkObjects[id]) {
+			return;
+		}
+
 		bool angularVelocity = msg.reader.ReadBoolean();
 		bool useGravity = msg.reader.ReadBoolean();
 		Vector3 pos = msg.reader.ReadVector3();
@@ -1124,6 +1136,14 @@ public class MyNetworkManager : NetworkManager
 
 	void PlasmaRing(NetworkMessage msg) {
 		int id = msg.reader.ReadInt32();
+		if (!networkObjects.ContainsKey(id)) {
+			return;
+		}
+
+		if (!networkObjects[id]) {
+			return;
+		}
+
 		GameObject go = networkObjects[id];
 
 		go.GetComponent<ConcentratedPlasma>().LandedCallback();
