@@ -458,14 +458,14 @@ public class MyNetworkManager : NetworkManager
 		Image img_right = Instantiate(black_fade, rightCanvas.transform).GetComponent<Image>();
 		img_right.DOFade(1f, fade_dur).OnComplete(() => {
 			img_right.DOFade(0f, fade_dur).OnComplete(() => {
-				Destroy(img_right);
+				Destroy(img_right.gameObject);
 			});
 		});
 
 		Image img_left = Instantiate(black_fade, leftCanvas.transform).GetComponent<Image>();
 		img_left.DOFade(1f, fade_dur).OnComplete(() => {
 			img_left.DOFade(0f, fade_dur).OnComplete(() => {
-				Destroy(img_left);
+				Destroy(img_left.gameObject);
 			});
 		});
 		
@@ -473,7 +473,7 @@ public class MyNetworkManager : NetworkManager
 		img_ctr.DOFade(1f, fade_dur).OnComplete(() => {
 			fn.Invoke();
 			img_ctr.DOFade(0f, fade_dur).OnComplete(() => {
-				Destroy(img_ctr);
+				Destroy(img_ctr.gameObject);
 			});
 		});
 	}
