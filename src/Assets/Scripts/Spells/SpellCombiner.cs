@@ -26,7 +26,7 @@ public class SpellCombiner : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        MyNetworkObject mno = GetComponent<MyNetworkObject>();
+        MyNetworkObject mno = transform.parent.GetComponent<MyNetworkObject>();
         if (MyNetworkManager.GetInstance() != null && mno != null && !mno.IsLocalPlayer())
         {
             return;
