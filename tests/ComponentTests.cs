@@ -339,6 +339,18 @@ public class HudComponentTests : Game
     }
 
     [Fact]
+    public void AttentionTextGivenAnOffsetFadesInDrawsItsLineToThePointByTheTargetAndCallsBack()
+    {
+        var (note, target) = Note();
+        int looks = 0;
+        note.Activate(target, new Vector3(0f, 0.5f, 0f)).OnLook(() => looks++);
+        Run(0.8f);
+        Assert.Equal(1f, note.GetComponent<TextMesh>().color.a, 2);
+        Approx.Equal(target.transform.position + new Vector3(0f, 0.5f, 0f), note.GetComponent<LineRenderer>().GetPosition(1));
+        Assert.Equal(1, looks);
+    }
+
+    [Fact]
     public void AttentionTextCallsBackOnceWhenLookedAtAndFadesAwayWhenDismissed()
     {
         var (note, target) = Note();

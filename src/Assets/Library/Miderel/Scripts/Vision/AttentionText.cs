@@ -98,10 +98,13 @@ public class AttentionText : MonoBehaviour
 	{
 		activationSeq = DOTween.Sequence();
 
+		TargetObject = targetObj;
+		TargetOffset = targetOffset;
+
 		textMesh.text = originalText;
 		textMesh.color = textMesh.color.CopyAndSetAlpha(0);
-		activationSeq.Insert(0.0f, DOTween.To(() => tweenTime, 
-											  x => tweenTime = x,
+		activationSeq.Insert(0.0f, DOTween.ToAlpha(() => textMesh.color, 
+											  x => textMesh.color = x,
 											  1.0f, AppearTime))
 					 .OnComplete(() => 
 							{
