@@ -33,6 +33,7 @@ public class TutAIDiscard : StateMachineBehaviour
             //Add Motion
             DOTween.Sequence().SetDelay(2f).OnComplete(() =>
             {
+                if (stateIsDone) { return; }
                 animationSeq = DOTween.Sequence();
                 animationSeq.Insert(0, leftFire.transform.DOScale(25f, 0.4f));
                 animationSeq.Insert(0, rightFire.transform.DOScale(25f, 0.4f));
