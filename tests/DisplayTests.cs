@@ -57,7 +57,7 @@ public class DisplayTests : Game
             target.GetComponent<SphereCollider>().isTrigger = true;
             target.transform.position = new Vector3(0f, 2f, 5f);
             new GameObject("Inner", typeof(MeshRenderer)).transform.SetParent(target.transform, false);
-            target.AddComponent<TutorialTarget>();
+            target.AddComponent<InfinityTarget>();
         }
         Engine.Step(Example.Scenes.FrameTime);
         Assert.False(target.activeSelf);
@@ -67,7 +67,7 @@ public class DisplayTests : Game
         orb.GetComponent<Rigidbody>().useGravity = false;
         orb.GetComponent<Rigidbody>().velocity = new Vector3(0f, 0f, 10f);
         orb.transform.position = new Vector3(0f, 2f, 2f);
-        Assert.True(RunUntil(() => target.GetComponent<TutorialTarget>().IsHit, 2f));
+        Assert.True(RunUntil(() => target.GetComponent<InfinityTarget>().IsHit, 2f));
         Assert.Equal(0f, target.GetComponent<MeshRenderer>().material.color.a, 2);
     }
 

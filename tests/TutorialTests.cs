@@ -303,8 +303,8 @@ public class RobotTutorialTests : Game
         Assert.False(Tutorial.TapInstruction.activeSelf);
 
         Assert.True(Said("Aim at these targets", 6f));
-        var leftTarget = Tutorial.TutorialTargetLeft.GetComponent<TutorialTarget>();
-        var rightTarget = Tutorial.TutorialTargetRight.GetComponent<TutorialTarget>();
+        var leftTarget = Tutorial.TutorialTargetLeft.GetComponent<InfinityTarget>();
+        var rightTarget = Tutorial.TutorialTargetRight.GetComponent<InfinityTarget>();
         Run(1.5f);
         Trainee.Throw(Trainee.Left, leftTarget.transform.position, 0.8f); // an arc that ends well short of the core
         Trainee.Throw(Trainee.Right, rightTarget.transform.position, 0.8f);

@@ -176,7 +176,7 @@ namespace Example
             return discard.gameObject;
         }
 
-        // A target (TutorialTarget) to throw at: its own mesh, child 0 the ring that spins the other way, a trigger
+        // A target (InfinityTarget) to throw at: its own mesh, child 0 the ring that spins the other way, a trigger
         // sphere that a thrown spell passes through. It hides itself until a step shows it.
         static GameObject TutTarget(string name, Vector3 position)
         {
@@ -185,7 +185,7 @@ namespace Example
             var area = target.Add<SphereCollider>();
             area.radius = 0.3f;
             area.isTrigger = true;
-            target.Add<TutorialTarget>();
+            target.Add<InfinityTarget>();
             return target;
         }
 

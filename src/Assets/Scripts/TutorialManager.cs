@@ -343,7 +343,7 @@ public class TutorialManager : MonoBehaviour
 
     private void IntroFris()
     {
-        if(TargetLeft.GetComponent<TutorialTarget>().IsHit && TargetRight.GetComponent<TutorialTarget>().IsHit)
+        if(TargetLeft.GetComponent<InfinityTarget>().IsHit && TargetRight.GetComponent<InfinityTarget>().IsHit)
         {
             CurrentTutorialMode = TutorialSteps.IDLE_STATE;
 
@@ -365,10 +365,10 @@ public class TutorialManager : MonoBehaviour
     }
     private void IntroLob()
     {
-        if (TargetLeft.GetComponent<TutorialTarget>().IsHit && TargetRight.GetComponent<TutorialTarget>().IsHit)
+        if (TargetLeft.GetComponent<InfinityTarget>().IsHit && TargetRight.GetComponent<InfinityTarget>().IsHit)
         {
-            TargetLeft.GetComponent<TutorialTarget>().ResetTarget(2.0f);
-            TargetRight.GetComponent<TutorialTarget>().ResetTarget(2.0f);
+            TargetLeft.GetComponent<InfinityTarget>().ResetTarget(2.0f);
+            TargetRight.GetComponent<InfinityTarget>().ResetTarget(2.0f);
             float time = 0.5f;
 
             ThrowObject.transform.localScale = Vector3.zero;
@@ -383,10 +383,10 @@ public class TutorialManager : MonoBehaviour
 
     private void IntroThrow()
     {
-        if (TargetLeft.GetComponent<TutorialTarget>().IsHit && TargetRight.GetComponent<TutorialTarget>().IsHit)
+        if (TargetLeft.GetComponent<InfinityTarget>().IsHit && TargetRight.GetComponent<InfinityTarget>().IsHit)
         {
-            TargetLeft.GetComponent<TutorialTarget>().ResetTarget(2.0f);
-            TargetRight.GetComponent<TutorialTarget>().ResetTarget(2.0f);
+            TargetLeft.GetComponent<InfinityTarget>().ResetTarget(2.0f);
+            TargetRight.GetComponent<InfinityTarget>().ResetTarget(2.0f);
             float time = 0.5f;
 
             ThrowObject.transform.localScale = Vector3.zero;

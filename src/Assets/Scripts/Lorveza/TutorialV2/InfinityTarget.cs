@@ -2,7 +2,7 @@ using DG.Tweening;
 using ExtensionMethods;
 using UnityEngine;
 
-public class TutorialTarget : MonoBehaviour
+public class InfinityTarget : MonoBehaviour
 {
     Transform ChildTarget;
     Sequence ChildSequence;

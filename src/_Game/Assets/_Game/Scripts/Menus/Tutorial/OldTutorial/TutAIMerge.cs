@@ -9,8 +9,8 @@ public class TutAIMerge : StateMachineBehaviour
     private GameObject tapInst;
     private bool CheckMerge;
 
-    private TutorialTarget TutorialTargetLeft;
-    private TutorialTarget TutorialTargetRight;
+    private InfinityTarget TutorialTargetLeft;
+    private InfinityTarget TutorialTargetRight;
 
     private bool CheckTargetFirstDone;
     private bool CheckTargetSecondDone;
@@ -56,8 +56,8 @@ public class TutAIMerge : StateMachineBehaviour
             CheckTargetSecondDone = false;
             CheckLowHP = false;
 
-            TutorialTargetLeft = tutAI.TutorialManager.TutorialTargetLeft.GetComponent<TutorialTarget>();
-            TutorialTargetRight = tutAI.TutorialManager.TutorialTargetRight.GetComponent<TutorialTarget>();
+            TutorialTargetLeft = tutAI.TutorialManager.TutorialTargetLeft.GetComponent<InfinityTarget>();
+            TutorialTargetRight = tutAI.TutorialManager.TutorialTargetRight.GetComponent<InfinityTarget>();
 
             OvrAvatar playerAvatar = tutAI.LeftHand.transform.parent.Find("LocalAvatar").GetComponent<OvrAvatar>();
             playerAvatar.ShowLeftController(true);
