@@ -290,7 +290,7 @@ public class TutorialManager : MonoBehaviour
                   {
                       Destroy(leftFlickExample);
                       Destroy(rightFlickExample);
-                       Destroy(flickingTextMesh);
+                       Destroy(flickingTextMesh.gameObject);
                   });
                 flickingTextMesh.text = "Ok!";
                 leftFlickExample.GetComponent<LeftFlickExample>().Deinit();
@@ -431,7 +431,7 @@ public class TutorialManager : MonoBehaviour
         }
         else if(LeftHand.GetHeldElements().Count > 0 && (LeftHand.GetHeldElements()[0] as GameObject).GetComponent<BallMerge>().IsMerging())
         {
-            if(InstMerge.color.r == 1.0f)
+            if(InstMerge && InstMerge.color.r == 1.0f)
             {
                 DOTween.To(() => InstMerge.color, x => InstMerge.color = x, Color.green, 0.3f)
                     .OnComplete(() => 
@@ -473,7 +473,7 @@ public class TutorialManager : MonoBehaviour
                 rightFlickExample.transform.GetComponent<RightFlickExample>().Initialize(LeftHand, RightHand);
                 rightFlickExample.transform.DOMove(new Vector3(0.45f, 1.95f, -6.727f), 2.0f).SetEase(Ease.InOutSine);
             }
-            else
+            else if (rightFlickExample)
             {
                 flickingTextMesh = rightFlickExample.GetComponent<RightFlickExample>().GetTextMesh();
                 flickingTextMesh.transform.parent = null;
