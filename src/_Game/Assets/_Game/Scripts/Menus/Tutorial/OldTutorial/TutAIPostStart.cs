@@ -15,6 +15,7 @@ public class TutAIPostStart : StateMachineBehaviour
 
     private float HeadAnimationLookTimer;
     private Vector3 HeadStartLookPos;
+    private Sequence headAnim;
 
     public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
@@ -123,6 +124,7 @@ public class TutAIPostStart : StateMachineBehaviour
                 animator.SetTrigger("PickupDone");
 
                 DoHeadAnimation = false;
+                headAnim.Kill();
 
                 tutAI.transform.DORotate(new Vector3(0, 0, 0), 0.4f);
 
@@ -185,7 +187,7 @@ public class TutAIPostStart : StateMachineBehaviour
 
                         DoHeadAnimation = true;
 
-                        Sequence headAnim = DOTween.Sequence();
+                        headAnim = DOTween.Sequence();
                         headAnim.Append(DOTween.To(() => HeadAnimationLookTimer, x => HeadAnimationLookTimer = x, 1, 1).SetDelay(0.5f)); // to 0 to 1
                         headAnim.Append(DOTween.To(() => HeadAnimationLookTimer, x => HeadAnimationLookTimer = x, 0, 1).SetDelay(0.5f)); // to 1 to 0
                         headAnim.SetLoops(-1);
