@@ -290,7 +290,7 @@ public class TutorialManager : MonoBehaviour
                   {
                       Destroy(leftFlickExample);
                       Destroy(rightFlickExample);
-                       Destroy(flickingTextMesh);
+                       Destroy(flickingTextMesh.gameObject);
                   });
                 flickingTextMesh.text = "Ok!";
                 leftFlickExample.GetComponent<LeftFlickExample>().Deinit();
@@ -343,7 +343,7 @@ public class TutorialManager : MonoBehaviour
 
     private void IntroFris()
     {
-        if(TargetLeft.GetComponent<TutorialTarget>().IsHit && TargetRight.GetComponent<TutorialTarget>().IsHit)
+        if(TargetLeft.GetComponent<InfinityTarget>().IsHit && TargetRight.GetComponent<InfinityTarget>().IsHit)
         {
             CurrentTutorialMode = TutorialSteps.IDLE_STATE;
 
@@ -365,10 +365,10 @@ public class TutorialManager : MonoBehaviour
     }
     private void IntroLob()
     {
-        if (TargetLeft.GetComponent<TutorialTarget>().IsHit && TargetRight.GetComponent<TutorialTarget>().IsHit)
+        if (TargetLeft.GetComponent<InfinityTarget>().IsHit && TargetRight.GetComponent<InfinityTarget>().IsHit)
         {
-            TargetLeft.GetComponent<TutorialTarget>().ResetTarget(2.0f);
-            TargetRight.GetComponent<TutorialTarget>().ResetTarget(2.0f);
+            TargetLeft.GetComponent<InfinityTarget>().ResetTarget(2.0f);
+            TargetRight.GetComponent<InfinityTarget>().ResetTarget(2.0f);
             float time = 0.5f;
 
             ThrowObject.transform.localScale = Vector3.zero;
@@ -383,10 +383,10 @@ public class TutorialManager : MonoBehaviour
 
     private void IntroThrow()
     {
-        if (TargetLeft.GetComponent<TutorialTarget>().IsHit && TargetRight.GetComponent<TutorialTarget>().IsHit)
+        if (TargetLeft.GetComponent<InfinityTarget>().IsHit && TargetRight.GetComponent<InfinityTarget>().IsHit)
         {
-            TargetLeft.GetComponent<TutorialTarget>().ResetTarget(2.0f);
-            TargetRight.GetComponent<TutorialTarget>().ResetTarget(2.0f);
+            TargetLeft.GetComponent<InfinityTarget>().ResetTarget(2.0f);
+            TargetRight.GetComponent<InfinityTarget>().ResetTarget(2.0f);
             float time = 0.5f;
 
             ThrowObject.transform.localScale = Vector3.zero;
@@ -431,7 +431,7 @@ public class TutorialManager : MonoBehaviour
         }
         else if(LeftHand.GetHeldElements().Count > 0 && (LeftHand.GetHeldElements()[0] as GameObject).GetComponent<BallMerge>().IsMerging())
         {
-            if(InstMerge.color.r == 1.0f)
+            if(InstMerge && InstMerge.color.r == 1.0f)
             {
                 DOTween.To(() => InstMerge.color, x => InstMerge.color = x, Color.green, 0.3f)
                     .OnComplete(() => 
@@ -473,7 +473,7 @@ public class TutorialManager : MonoBehaviour
                 rightFlickExample.transform.GetComponent<RightFlickExample>().Initialize(LeftHand, RightHand);
                 rightFlickExample.transform.DOMove(new Vector3(0.45f, 1.95f, -6.727f), 2.0f).SetEase(Ease.InOutSine);
             }
-            else
+            else if (rightFlickExample)
             {
                 flickingTextMesh = rightFlickExample.GetComponent<RightFlickExample>().GetTextMesh();
                 flickingTextMesh.transform.parent = null;
