@@ -180,6 +180,24 @@ public class ArenaTests : Game
         Assert.Equal("100%", Wrist);
     }
 
+    // A hit, the fatal one within half a second, and one more once defeated: the wrist stays on DEFEATED, its bracelet
+    // turned once.
+    [Fact]
+    public void TheWristStaysDefeatedThroughTheHitsAroundTheFatalOne()
+    {
+        Load("The Arena");
+        var arena = Object.FindObjectOfType<ArenaLogic>();
+        arena.BlueTakeDamage(30);
+        arena.BlueTakeDamage(70);
+        Run(3f);
+        Assert.Equal("DEFEATED", Wrist);
+        var bracelet = GameObject.Find("HealthDisplay").transform.Find("DisplayFront/Bracelet");
+        var turned = bracelet.localRotation;
+        arena.BlueTakeDamage(10);
+        Run(3f);
+        Assert.Equal(0f, Quaternion.Angle(turned, bracelet.localRotation), 1);
+    }
+
     [Fact]
     public void APedestalRowRefillsOnlyWhenOneOrbIsLeft()
     {

@@ -113,7 +113,7 @@ public class HealthDisplayV2 : MonoBehaviour
 
 	public void TakeDamage(float damage)
 	{
-		if (HealthValue < 0.0f)
+		if (HealthValue <= 0.0f)
 			return;
 
 		HealthValue -= damage;
@@ -139,6 +139,7 @@ public class HealthDisplayV2 : MonoBehaviour
 		float stopTime = 0.2f;
 		float endTime = 2;
 		FrontText.GetComponent<TextMesh>().text = "DEFEATED";
+		CancelInvoke("ChangeHealthText");
 
 		DamageSequence.Kill();
 		DamageSequence = DOTween.Sequence();
