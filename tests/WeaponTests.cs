@@ -179,7 +179,13 @@ public class ShootingTests : Game
         Run(0.3f);
         Assert.Equal(0f, hint.color.g, 2);
         Flick(15f);
-        Assert.True(calls > 0);
+        Assert.Equal(1, calls);
+
+        // The flick has been taken: a later one, X let go, calls for no other gun.
+        OVRInput.SetButton(Raw.X, false);
+        Flick(0f);
+        Flick(15f);
+        Assert.Equal(1, calls);
     }
 
     [Fact]

@@ -57,12 +57,16 @@ public class ChangeEquip : MonoBehaviour
                 
         }
         else
+        {
+            EquipText.SetActive(false);
             HoldTimer = 0f;
+        }
         if (ListeningToFlick)
         {
             if (OVRInput.GetLocalControllerAcceleration(OVRInput.Controller.LTouch).x > 10f)
             {
                 MaterializeGunEvent.Invoke();
+                ListeningToFlick = false;
                 // Materialize!!
             }
 
