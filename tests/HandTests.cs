@@ -324,6 +324,19 @@ public class HandTests : ArenaGame
         Assert.Equal("Fireball(Clone)", Held(LeftHand).name);
     }
 
+    // The throw's kind is told by the throwing hand's height: a flat throw from below the eyes is a lob, counted as one.
+    [Fact]
+    public void AFlatThrowOfTheLeftHandFromBelowTheEyesIsALobThoughTheRightHandIsRaised()
+    {
+        StartMatch(4);
+        Combine(Orb("Fire", 0), Orb("Fire", 1));
+        Rest(Left);
+        Run(0.3f);
+        Swing(Left, new Vector3(0f, 2f, 12f));
+        Assert.True(Held(LeftHand) == null);
+        Assert.Equal((0, 1), (PlayerPrefs.GetInt("Throws1"), PlayerPrefs.GetInt("Throws3")));
+    }
+
     [Fact]
     public void ASpellThroughASupportOrbGivesABuffThatTheNextThreeThrowsCarry()
     {

@@ -159,7 +159,7 @@ public class BallBehaviour : MonoBehaviour {
 
         Transform head = OVRHandData.centerEye;
         Vector3 hand_pos = (isRightHand ? OVRHandData.GetRightHand().GetWorldPosition() : OVRHandData.GetLeftHand().GetWorldPosition());
-        Vector3 dir = OVRHandData.GetRightHand().GetWorldPosition() - OVRHandData.centerEye.position;
+        Vector3 dir = hand_pos - OVRHandData.centerEye.position;
         float dot = Vector3.Dot(dir, OVRHandData.centerEye.up);
 
         GetComponent<SphereCollider>().isTrigger = false; //hacky, but it works...

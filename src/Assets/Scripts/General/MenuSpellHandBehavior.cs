@@ -40,7 +40,7 @@ public class MenuSpellHandBehavior : MonoBehaviour
                     thrownCollider.radius * 2f, 0.1f);
             string layer = "Blue Orbs";
 
-            spell.GetComponent<BallBehaviour>().Throw(throwVelocity, LayerMask.NameToLayer(layer), false, false);
+            spell.GetComponent<BallBehaviour>().Throw(throwVelocity, LayerMask.NameToLayer(layer), !isLeftHand, false);
             spell = null;
             GetComponent<MenuHandBehavior>().UpdateHand = true;
         }
