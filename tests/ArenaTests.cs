@@ -253,4 +253,19 @@ public class ArenaTests : Game
         foreach (var key in new[] { "Throws1", "Throws2", "Throws3" })
             Assert.Equal(0, PlayerPrefs.GetInt(key));
     }
+
+    // The Spark Flash throw takes both hands under the AI's turning body, and gives both back when it ends.
+    [Fact]
+    public void TheAIsSparkFlashThrowGivesBothHandsBackWhenItEnds()
+    {
+        Random.InitState(8);
+        MyRandom.InitState(8);
+        StartHardMatch();
+        var ai = Object.FindObjectOfType<SimpleAI>();
+        var (left, right) = (ai.leftHand.transform, ai.rightHand.transform);
+        var beside = right.parent;
+        Assert.True(RunUntil(() => right.parent == ai.transform, 10f));
+        Assert.True(RunUntil(() => right.parent == beside, 5f));
+        Assert.Same(beside, left.parent);
+    }
 }

@@ -57,9 +57,6 @@ public class SimpleAI : MonoBehaviour
     if (!isActive || !ableToShield || !animator.GetBool("ShotSpells"))
       return;
 
-    // The Sanctuary throw leaves the left hand under the body
-    leftHand.transform.SetParent(rightHand.transform.parent, true);
-
     if (!shield && IsProjectileIncoming())
     {
       RaiseShield();

@@ -59,6 +59,7 @@ public class SimpleAIShootSpell : StateMachineBehaviour
       s.AppendCallback(() =>
       {
         rightHand.SetParent(leftHand.root, true);
+        leftHand.SetParent(rightHand.parent, true);
       });
     }
     else
