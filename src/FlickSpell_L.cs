@@ -49,13 +49,15 @@ public class LeftFlickExample : MonoBehaviour
 
     public void Initialize(L_HandMovementV2 leftHand, R_HandMovementV2 rightHand){
         RightHand = rightHand;
+        HandToMeLine = GetComponent<LineRenderer>();
         DOTween.To(()=>HandToMeTimer, x=>HandToMeTimer = x, 2.1f, 3f);
     }
 
     public void ShowStick(){
         FlickStick = transform.FindRecurse("Stick");
         FlickText = transform.FindRecurse("FlickText");
-        FlickStickOriginalX = FlickStick.localScale.x;
+        if(FlickStickOriginalX == 0) // else Start has kept the width before hiding the stick
+            FlickStickOriginalX = FlickStick.localScale.x;
         FlickTextMesh = FlickText.GetComponent<TextMesh>();
         DOTween.ToAlpha(()=>FlickTextMesh.color, x=>FlickTextMesh.color = x, 1f, 1.5f);
         FlickStick.DOScaleX(FlickStickOriginalX, 2);

@@ -4,7 +4,8 @@ using UnityEngine;
 using Xunit;
 
 // Components that act on their own in the battle: the old enemy's homing volleys, the grab-and-throw ball, the core's
-// effect pusher, the hovered button panel and the flick example that counts the player's discards.
+// effect pusher, the hovered button panel, the flick example that counts the player's discards and the tutorial's
+// flick example on its stick.
 public class ArenaComponentTests : Game
 {
     [Fact]
@@ -131,5 +132,29 @@ public class ArenaComponentTests : Game
         }
         Run(0.6f);
         Assert.True(example == null);
+    }
+
+    [Fact]
+    public void TheTutorialsFlickExampleShowsItsHiddenStickAtFullWidth()
+    {
+        RightFlickExample example;
+        Transform stick;
+        using (Engine.DeferAwake())
+        {
+            example = new GameObject("FlickExampleRight").AddComponent<RightFlickExample>();
+            var hand = new GameObject("RightHandAnchor", typeof(Animation));
+            hand.transform.SetParent(example.transform, false);
+            hand.GetComponent<Animation>().AddClip("FlickExample", 1.5f, true);
+            new GameObject("FireOrb").transform.SetParent(hand.transform, false);
+            new GameObject("FlickText", typeof(TextMesh)).transform.SetParent(example.transform, false);
+            stick = new GameObject("Stick").transform;
+            stick.SetParent(example.transform, false);
+            stick.localScale = new Vector3(0.3f, 0.01f, 0.01f);
+        }
+        Engine.Step(Example.Scenes.FrameTime);
+        Assert.Equal(0f, stick.localScale.x);
+        example.ShowStick();
+        Run(2.1f);
+        Assert.Equal(0.3f, stick.localScale.x, 3);
     }
 }
