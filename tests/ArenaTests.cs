@@ -180,6 +180,24 @@ public class ArenaTests : Game
         Assert.Equal("100%", Wrist);
     }
 
+    // A hit, the fatal one within half a second, and one more once defeated: the wrist stays on DEFEATED, its bracelet
+    // turned once.
+    [Fact]
+    public void TheWristStaysDefeatedThroughTheHitsAroundTheFatalOne()
+    {
+        Load("The Arena");
+        var arena = Object.FindObjectOfType<ArenaLogic>();
+        arena.BlueTakeDamage(30);
+        arena.BlueTakeDamage(70);
+        Run(3f);
+        Assert.Equal("DEFEATED", Wrist);
+        var bracelet = GameObject.Find("HealthDisplay").transform.Find("DisplayFront/Bracelet");
+        var turned = bracelet.localRotation;
+        arena.BlueTakeDamage(10);
+        Run(3f);
+        Assert.Equal(0f, Quaternion.Angle(turned, bracelet.localRotation), 1);
+    }
+
     [Fact]
     public void APedestalRowRefillsOnlyWhenOneOrbIsLeft()
     {
@@ -234,5 +252,20 @@ public class ArenaTests : Game
         Assert.True(RunUntil(() => Orbs.Count(o => o.IsShot() && o.info.type == SpellInfo.SpellType.SPARK_FLASH) == 2, 10f));
         foreach (var key in new[] { "Throws1", "Throws2", "Throws3" })
             Assert.Equal(0, PlayerPrefs.GetInt(key));
+    }
+
+    // The Spark Flash throw takes both hands under the AI's turning body, and gives both back when it ends.
+    [Fact]
+    public void TheAIsSparkFlashThrowGivesBothHandsBackWhenItEnds()
+    {
+        Random.InitState(8);
+        MyRandom.InitState(8);
+        StartHardMatch();
+        var ai = Object.FindObjectOfType<SimpleAI>();
+        var (left, right) = (ai.leftHand.transform, ai.rightHand.transform);
+        var beside = right.parent;
+        Assert.True(RunUntil(() => right.parent == ai.transform, 10f));
+        Assert.True(RunUntil(() => right.parent == beside, 5f));
+        Assert.Same(beside, left.parent);
     }
 }
