@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 // Components that act on their own in the battle: the old enemy's homing volleys, the grab-and-throw ball, the core's
-// effect pusher, the hovered button panel and the flick example that counts the player's discards.
+// effect pusher, the hovered button panel, the VR checkbox and the flick example that counts the player's discards.
 public class ArenaComponentTests : Game
 {
     [Fact]
@@ -101,6 +101,17 @@ public class ArenaComponentTests : Game
         right.position += new Vector3(0f, 0f, -2f);
         Run(0.5f);
         Assert.Equal(1.5f, panel.transform.localScale.x, 2);
+    }
+
+    [Fact]
+    public void VRCheckBoxLeavesABoxRestingInItAlone()
+    {
+        var box = Place.At("CheckBox", new Vector3(0f, 1f, 0f), typeof(MeshRenderer)).AddComponent<VRCheckBox>();
+        box.GetComponent<BoxCollider>().isTrigger = true;
+        box.GetComponent<Rigidbody>().isKinematic = true;
+        Place.At("Crate", new Vector3(0f, 1f, 0f), typeof(BoxCollider));
+        Assert.DoesNotContain("Exception", Logged(() => Run(0.2f)));
+        Assert.False(box.isChecked);
     }
 
     [Fact]

@@ -51,6 +51,11 @@ public class VRCheckBox : MonoBehaviour
 
     private void OnTriggerStay(Collider other)
     {
+        if (!other.gameObject.GetComponent<SphereCollider>())
+        {
+            return;
+        }
+
         //first check if finger behind the button
         var fingerTransform = other.gameObject.transform;
 
