@@ -91,6 +91,30 @@ public class MenuTests : Game
     }
 
     [Fact]
+    public void OnlyWhatTheHandAimsAtIsHighlightedAndTaken()
+    {
+        Load("MainMenu");
+        var play = GameObject.Find("PlaySphere");
+        var exit = GameObject.Find("ExitSphere");
+        var panel = GameObject.Find("StatsPanelBillboard");
+        PointAt(Right, panel.transform.position);
+        Engine.Step(Frame);
+        PointAt(Right, play.transform.position);
+        Engine.Step(Frame);
+        Assert.False(panel.GetComponent<MenuHoverPanel>().hovered);
+
+        Grab(play);
+        PointAt(Right, exit.transform.position);
+        Engine.Step(Frame);
+        PointAt(Right, panel.transform.position);
+        Engine.Step(Frame);
+        var rim = exit.GetComponent<MeshRenderer>().material.GetVector("_RimColor");
+        Assert.Equal((0.3f, 0.6f, 1f, 1f), (rim.x, rim.y, rim.z, rim.w));
+        Press(RawButton.RIndexTrigger);
+        Assert.Same(play, MenuHandBehavior.orb);
+    }
+
+    [Fact]
     public void AFlickOfTheWristPutsTheOrbBack()
     {
         Load("MainMenu");

@@ -94,6 +94,12 @@ public class MenuHandBehavior : MonoBehaviour
 
             MenuHoverPanel hoverPanel = hit.transform.gameObject.GetComponent<MenuHoverPanel>();
 
+            if (currentHoveredOrb && (hoverPanel != null || !hit.transform.gameObject.GetComponent<MenuBallBehavior>()))
+            {
+                currentHoveredOrb.GetComponent<MenuBallBehavior>().UnHover();
+                currentHoveredOrb = null;
+            }
+
             if (orb == null && hoverPanel != null)
             {
                 hoverPanel.hovered = true;
@@ -126,6 +132,12 @@ public class MenuHandBehavior : MonoBehaviour
                 if (currentHoveredOrb)
                 {
                     currentHoveredOrb.GetComponent<MenuBallBehavior>().UnHover();
+                }
+
+                if (currentHoveredPanel != null)
+                {
+                    currentHoveredPanel.GetComponent<MenuHoverPanel>().hovered = false;
+                    currentHoveredPanel = null;
                 }
 
                 currentHoveredOrb = hit.transform.gameObject;
