@@ -103,7 +103,7 @@ public class SFXManager : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        SFXVolume = PlayerPrefs.GetFloat("SFX Volume");
+        SFXVolume = PlayerPrefs.GetFloat("SFX Volume", 1f);
         Debug.Log("SFX Manager Initialized: Volume at " + SFXVolume);
     }
 

@@ -80,6 +80,16 @@ public class ManagerTests : Game
     }
 
     [Fact]
+    public void SFXManagerPlaysAtFullVolumeBeforeAnyIsSaved()
+    {
+        Manager<SFXManager>(m => m.ButtonPressedSFX = Example.Scenes.Silence("Button"));
+        Engine.Step(Example.Scenes.FrameTime);
+        var source = new GameObject("Button", typeof(AudioSource)).GetComponent<AudioSource>();
+        SFXManager.PlayButtonPress(source.gameObject);
+        Assert.Equal(1f, source.volume, 3);
+    }
+
+    [Fact]
     public void RFXManagerRumblesAtTheSavedVibrationLevel()
     {
         PlayerPrefs.SetFloat("Vibration Level", 0.5f);

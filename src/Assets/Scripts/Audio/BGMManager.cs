@@ -48,7 +48,7 @@ public class BGMManager : MonoBehaviour
                 fadingSequence.Kill();
                 fadingSequence = DOTween.Sequence();
                 fadingSequence.Append(
-                DOTween.To(() => audioSource.volume, (float x) => audioSource.volume = x, PlayerPrefs.GetFloat("BGM Volume"), fadeInTime)
+                DOTween.To(() => audioSource.volume, (float x) => audioSource.volume = x, PlayerPrefs.GetFloat("BGM Volume", 1f), fadeInTime)
                 .SetUpdate(true));
                 audioSource.clip = toChangeTo;
                 audioSource.Play();

@@ -17,7 +17,7 @@ public class MenuSounds : MonoBehaviour
 
     public static void PlayMenuSFX(GameObject gameObject, AudioClip clip)
     {
-        float volume = PlayerPrefs.GetFloat("SFX Volume");
+        float volume = PlayerPrefs.GetFloat("SFX Volume", 1f);
         AudioSource audio = gameObject.GetComponent<AudioSource>();
         if (audio)
         {
