@@ -27,8 +27,7 @@ public class BGMManager : MonoBehaviour
     {
         fadingSequence = DOTween.Sequence();
         audioSource = GetComponent<AudioSource>();
-        audioSource.volume = PlayerPrefs.GetFloat("BGM Volume");
-        audioSource.volume = 1f;
+        audioSource.volume = PlayerPrefs.GetFloat("BGM Volume", 1f);
         Debug.Log("BGM Manager Initialized: Volume at " + audioSource.volume);
     }
 
