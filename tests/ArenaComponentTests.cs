@@ -4,7 +4,8 @@ using UnityEngine;
 using Xunit;
 
 // Components that act on their own in the battle: the old enemy's homing volleys, the grab-and-throw ball, the core's
-// effect pusher, the hovered button panel, the VR checkbox and the flick example that counts the player's discards.
+// effect pusher, the hovered button panel, the VR button and checkbox and the flick example that counts the player's
+// discards.
 public class ArenaComponentTests : Game
 {
     [Fact]
@@ -101,6 +102,24 @@ public class ArenaComponentTests : Game
         right.position += new Vector3(0f, 0f, -2f);
         Run(0.5f);
         Assert.Equal(1.5f, panel.transform.localScale.x, 2);
+    }
+
+    [Fact]
+    public void AVRButtonGoesInUnderAFingerAlongItsTiltedPanelAndNotForAHandBesideIt()
+    {
+        Engine.LoadScene("The Arena");
+        var panel = GameObject.Find("NormalAIButton").transform;
+        panel.rotation = Quaternion.Euler(-30f, 0f, 0f);
+        Engine.Step(Example.Scenes.FrameTime);
+        var button = panel.GetComponent<GameButtonUI>().Button.GetComponent<VRButton>();
+        var right = GameObject.Find("RightHandAnchor").transform;
+        var rest = button.transform.position;
+        right.position = rest + button.transform.right * 0.15f;
+        Run(0.5f);
+        Approx.Equal(rest, button.transform.position, 0.001f);
+        right.position = rest;
+        Assert.True(RunUntil(() => button.IsPressed, 0.5f));
+        Approx.Equal(rest - button.transform.up * 0.0202f, button.transform.position, 0.002f);
     }
 
     [Fact]

@@ -25,7 +25,7 @@ public class VRButton : MonoBehaviour
         triggerBox = GetComponent<BoxCollider>();
         _offset = triggerBox.size.y * 0.45f * transform.localScale.y;
         _initPos = transform.localPosition;
-        _maxPos = _initPos + transform.up * (-maxCompression * 1.01f);
+        _maxPos = _initPos + transform.localRotation * Vector3.up * (-maxCompression * 1.01f);
         _pressed = false;
         prevValue = 0;
     }
@@ -34,7 +34,7 @@ public class VRButton : MonoBehaviour
 
     void Update()
     {
-        var cols = Physics.OverlapBox(transform.position + transform.up * triggerBox.center.y, Vector3.Scale(transform.lossyScale, triggerBox.size), transform.rotation, 1 << gameObject.layer);
+        var cols = Physics.OverlapBox(transform.position + transform.up * triggerBox.center.y, Vector3.Scale(transform.lossyScale, triggerBox.size) * 0.5f, transform.rotation, 1 << gameObject.layer);
 
         bool isPress = false;
 
@@ -102,7 +102,7 @@ public class VRButton : MonoBehaviour
             }
             else
             {
-                transform.localPosition = Vector3.Lerp(transform.localPosition, transform.localPosition + transform.up * dot, 0.85f);
+                transform.localPosition = Vector3.Lerp(transform.localPosition, transform.localPosition + transform.localRotation * Vector3.up * dot, 0.85f);
             }
         }
         else
