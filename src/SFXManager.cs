@@ -87,7 +87,7 @@ public class SFXManager : MonoBehaviour
         ImpactSFXList.Add(IceImpactSFXList);
         ImpactSFXList.Add(LightningImpactSFXList);
         ImpactSFXList.Add(SteamImpactSFXList);
-        ImpactSFXList.Add(IceImpactSFXList);
+        ImpactSFXList.Add(GrenadeImpactSFXList);
         ImpactSFXList.Add(HealImpactSFXList);
 
 
