@@ -478,6 +478,7 @@ public class MenuBallBehavior : MonoBehaviour {
 			locks.Find("Lock2").GetComponent<MeshRenderer>().material.DOFade(0.3f, 0.1f);
 			locks.Find("Lock3").GetComponent<MeshRenderer>().material.DOFade(0.3f, 0.1f);
 			locks.Find("Lock4").GetComponent<MeshRenderer>().material.DOFade(0.3f, 0.1f);
+			cfmQuadSeq.Kill();
 			locked = false;
 		}
 		SFXManager.PlayDiscard(gameObject);
