@@ -34,7 +34,7 @@ public class VRButton : MonoBehaviour
 
     void Update()
     {
-        var cols = Physics.OverlapBox(transform.position + transform.up * triggerBox.center.y, Vector3.Scale(transform.lossyScale, triggerBox.size) * 0.5f, transform.rotation, 1 << gameObject.layer);
+        var cols = Physics.OverlapBox(transform.TransformPoint(triggerBox.center), Vector3.Scale(transform.lossyScale, triggerBox.size) * 0.5f, transform.rotation, 1 << gameObject.layer);
 
         bool isPress = false;
 

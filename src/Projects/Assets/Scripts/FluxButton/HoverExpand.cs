@@ -54,7 +54,7 @@ public class HoverExpand : MonoBehaviour
         }
         else
         {
-            Collider[] hitColliders = Physics.OverlapBox(transform.position + transform.up * triggerBox.center.y,
+            Collider[] hitColliders = Physics.OverlapBox(transform.TransformPoint(triggerBox.center),
                  Vector3.Scale(transform.lossyScale, triggerBox.size / 2), transform.rotation, 1 << gameObject.layer);
 
             bool shouldShrink = true;
@@ -104,6 +104,7 @@ public class HoverExpand : MonoBehaviour
     public void Reset()
     {
         this.enabled = true;
+        Expanding = Shrinking = false;
 
         this.transform.localScale = new Vector3(1.5f, 1.5f, 1.5f);
         if (TargetMaterial)
