@@ -19,7 +19,7 @@ public class GameSettings : MonoBehaviour {
 		int i = 0;
 		float defaultThreshold = PlayerPrefs.GetFloat ("Throw Threshold", 0.65f);
 		foreach (var slider in sliders) {
-			slider.GetComponent<VRSlider> ().UpdateValue (PlayerPrefs.GetFloat (names [i++], 1f));
+			slider.GetComponent<VRSlider> ().UpdateValue (PlayerPrefs.GetFloat (names [i], names [i++] == "Throw Threshold" ? defaultThreshold : 1f));
 		}
 
 		started = true;
