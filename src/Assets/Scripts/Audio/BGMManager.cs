@@ -27,8 +27,7 @@ public class BGMManager : MonoBehaviour
     {
         fadingSequence = DOTween.Sequence();
         audioSource = GetComponent<AudioSource>();
-        audioSource.volume = PlayerPrefs.GetFloat("BGM Volume");
-        audioSource.volume = 1f;
+        audioSource.volume = PlayerPrefs.GetFloat("BGM Volume", 1f);
         Debug.Log("BGM Manager Initialized: Volume at " + audioSource.volume);
     }
 
@@ -48,7 +47,7 @@ public class BGMManager : MonoBehaviour
                 fadingSequence.Kill();
                 fadingSequence = DOTween.Sequence();
                 fadingSequence.Append(
-                DOTween.To(() => audioSource.volume, (float x) => audioSource.volume = x, PlayerPrefs.GetFloat("BGM Volume"), fadeInTime)
+                DOTween.To(() => audioSource.volume, (float x) => audioSource.volume = x, PlayerPrefs.GetFloat("BGM Volume", 1f), fadeInTime)
                 .SetUpdate(true));
                 audioSource.clip = toChangeTo;
                 audioSource.Play();
