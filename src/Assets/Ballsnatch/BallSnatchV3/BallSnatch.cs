@@ -135,7 +135,7 @@ public class BallSnatch : MonoBehaviour {
 
         projectileMat.DOKill();
         projectileMat.DOColor(Color.white, "_RimColor", 0.1f);
-        projectileMat.DOColor(col, "_RimColor", 0.1f);
+        projectileMat.DOColor(col, "_RimColor", 0.1f).SetDelay(0.1f);
     }
 
     public void OnChildTriggerExit(GameObject child, Collider other) {
