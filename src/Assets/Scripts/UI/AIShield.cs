@@ -183,7 +183,8 @@ public class AIShield : MonoBehaviour
             {
                 backIcon.DOColor(Color.white.CopyAndSetAlpha(1), 0.2f); //Return to the number
             });
-            DOTween.To(() => ShieldTime, x => ShieldTime = x, -1.2f, 0.2f).SetRelative();
+            float taken = 0;
+            DOTween.To(() => taken, x => { ShieldTime -= x - taken; taken = x; }, 1.2f, 0.2f);
         }
 
         SFXManager.PlayShieldDamaged(gameObject);
