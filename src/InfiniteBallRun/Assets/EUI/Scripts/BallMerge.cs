@@ -82,7 +82,7 @@ public class BallMerge : MonoBehaviour {
 
         if (isCheckingForMerging && isInCharge) {
             float val = (otherBallObject.position - transform.position).sqrMagnitude;
-            float max = transform.GetComponent<SphereCollider>().radius * transform.localScale.x + otherBallObject.GetComponent<SphereCollider>().radius * transform.localScale.x;
+            float max = transform.GetComponent<SphereCollider>().radius * transform.localScale.x + otherBallObject.GetComponent<SphereCollider>().radius * otherBallObject.localScale.x;
             max *= max;
             const float min = 0.004f;
             val = Mathf.Max(val, min);
