@@ -284,6 +284,7 @@ public class ArenaLogic : MonoBehaviour
 
                 SimpleAI.instance.DeactivateAI();
 
+                StatsManager.instance.Add("Stats1", headshot);
                 StatsManager.instance.Add("Stats2", dmg_dealt);
                 StatsManager.instance.Add("Stats3", dmg_taken);
 
@@ -338,6 +339,7 @@ public class ArenaLogic : MonoBehaviour
                 GetComponent<WinLoseLogic>().dpm = dpm;
                 GetComponent<WinLoseLogic>().damageDeal = dmg_dealt;
                 GetComponent<WinLoseLogic>().damageTaken = dmg_taken;
+                GetComponent<WinLoseLogic>().headShot = headshot;
                 StatsManager.instance.Add("Stats1", headshot);
                 StatsManager.instance.Add("Stats2", dmg_dealt);
                 StatsManager.instance.Add("Stats3", dmg_taken);
