@@ -49,7 +49,7 @@ public class ShieldEffect1 : MonoBehaviour
             if (newY <= 0.01)
             {
                 newY = 0.0f;
-                IsActivating = false;
+                IsDeactivating = false;
             }
             transform.localScale = new Vector3(1, newY, 1);
         }
