@@ -15,7 +15,7 @@ public class MultishotModifier : BaseModifier
             GameObject go = GameObject.Instantiate(spell);
 
             Vector3 dir = rb.velocity.normalized;
-            dir = Quaternion.AngleAxis(angle * (i - (_numDuplicates >> 1)), spell.transform.up) * dir;
+            dir = Quaternion.AngleAxis(angle * (i - (_numDuplicates >> 1) + (i >= (_numDuplicates >> 1) ? 1 : 0)), spell.transform.up) * dir;
             dir.Normalize();
             go.transform.position += dir * go.transform.localScale.x * 1.1f;
             go.GetComponent<Rigidbody>().velocity = dir * rb.velocity.magnitude;
@@ -35,7 +35,7 @@ public class MultishotModifier : BaseModifier
             GameObject go = GameObject.Instantiate(spell);
 
             Vector3 dir = rb.velocity.normalized;
-            dir = Quaternion.AngleAxis(30 * (i - (_numDuplicates >> 1)), spell.transform.up) * dir;
+            dir = Quaternion.AngleAxis(30 * (i - (_numDuplicates >> 1) + (i >= (_numDuplicates >> 1) ? 1 : 0)), spell.transform.up) * dir;
             dir.Normalize();
             go.transform.position += dir * go.transform.localScale.x * 1.1f;
             go.GetComponent<Rigidbody>().velocity = dir * rb.velocity.magnitude;
