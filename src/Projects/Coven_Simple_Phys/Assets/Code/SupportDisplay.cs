@@ -267,7 +267,7 @@ public class SupportDisplay : MonoBehaviour
             trailTrackerList.Add(trail_tracker);
         }
 
-        LightSeq.Kill(false);
+        LightSeq.Kill(true);
 
         var mat = LightConeMesh.material;
         
