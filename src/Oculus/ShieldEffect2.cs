@@ -405,7 +405,8 @@ public class ShieldEffect2 : MonoBehaviour
             });
             #endregion
 
-            DOTween.To(() => CurrentTime, x => CurrentTime = x, -1.2f, 0.2f).SetRelative();
+            float taken = 0;
+            DOTween.To(() => taken, x => { CurrentTime -= x - taken; taken = x; }, 1.2f, 0.2f);
         }
         else if (IsActivated)
         {
