@@ -34,43 +34,43 @@ public class TutAIStart : StateMachineBehaviour
                 hasLookedAtFront = false;
             });
 
-        Material MHBeyondMaterial = tutAI.LeftHandModel.transform.Find("EnemyVari_04_Hand").GetComponent<MeshRenderer>().material;
-        Material prevHandMaterial = tutAI.RightHandModel.transform.Find("EnemyVari_04_Hand").GetComponent<MeshRenderer>().material;
-        Material prevHeadMaterial = tutAI.MainHead.transform.Find("Enemy_01").GetComponent<MeshRenderer>().material;
+        Material leftHandMaterial = tutAI.LeftHandModel.transform.Find("EnemyVari_04_Hand").GetComponent<MeshRenderer>().material;
+        Material rightHandMaterial = tutAI.RightHandModel.transform.Find("EnemyVari_04_Hand").GetComponent<MeshRenderer>().material;
+        Material headMaterial = tutAI.MainHead.transform.Find("Enemy_01").GetComponent<MeshRenderer>().material;
 
-        MHBeyondMaterial.SetFloat("_RimPower", 0);
-        prevHandMaterial.SetFloat("_RimPower", 0);
-        prevHeadMaterial.SetFloat("_RimPower", 0);
+        leftHandMaterial.SetFloat("_RimPower", 0);
+        rightHandMaterial.SetFloat("_RimPower", 0);
+        headMaterial.SetFloat("_RimPower", 0);
     }
 
     public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
         if (hasLookedAtFront == false)
         {
-            Vector3 prefaceVector = OVRHandData.centerEye.forward;
+            Vector3 playerLookVector = OVRHandData.centerEye.forward;
             Vector3 playerRobotVector = (gameObject.transform.position - OVRHandData.centerEye.position);
 
-            if (Vector3.Angle(prefaceVector, playerRobotVector) < 30f)
+            if (Vector3.Angle(playerLookVector, playerRobotVector) < 30f)
             {
                 const float transitionLength = 6;
 
                 hasLookedAtFront = true;
 
 
-                Material MHBeyondMaterial = tutAI.LeftHandModel.transform.Find("EnemyVari_04_Hand").GetComponent<MeshRenderer>().material;
-                MHBeyondMaterial.DOFloat(0.76f, "_RimPower", transitionLength);
-                MHBeyondMaterial.DOFloat(1.6f, "_RimPower", 0.4f).SetDelay(transitionLength);
-                MHBeyondMaterial.DOFloat(0.76f, "_RimPower", 2f).SetDelay(transitionLength + 0.4f);
+                Material leftHandMaterial = tutAI.LeftHandModel.transform.Find("EnemyVari_04_Hand").GetComponent<MeshRenderer>().material;
+                leftHandMaterial.DOFloat(0.76f, "_RimPower", transitionLength);
+                leftHandMaterial.DOFloat(1.6f, "_RimPower", 0.4f).SetDelay(transitionLength);
+                leftHandMaterial.DOFloat(0.76f, "_RimPower", 2f).SetDelay(transitionLength + 0.4f);
 
-                Material prevHandMaterial = tutAI.RightHandModel.transform.Find("EnemyVari_04_Hand").GetComponent<MeshRenderer>().material;
-                prevHandMaterial.DOFloat(0.76f, "_RimPower", transitionLength).SetDelay(0.1f);
-                prevHandMaterial.DOFloat(1.6f, "_RimPower", 0.4f).SetDelay(transitionLength);
-                prevHandMaterial.DOFloat(0.76f, "_RimPower", 2f).SetDelay(transitionLength + 0.4f);
+                Material rightHandMaterial = tutAI.RightHandModel.transform.Find("EnemyVari_04_Hand").GetComponent<MeshRenderer>().material;
+                rightHandMaterial.DOFloat(0.76f, "_RimPower", transitionLength).SetDelay(0.1f);
+                rightHandMaterial.DOFloat(1.6f, "_RimPower", 0.4f).SetDelay(transitionLength);
+                rightHandMaterial.DOFloat(0.76f, "_RimPower", 2f).SetDelay(transitionLength + 0.4f);
                 
-                Material prevHeadMaterial = tutAI.MainHead.transform.Find("Enemy_01").GetComponent<MeshRenderer>().material;
-                prevHeadMaterial.DOFloat(0.76f, "_RimPower", transitionLength).SetDelay(0.1f);
-                prevHeadMaterial.DOFloat(1.6f, "_RimPower", 0.4f).SetDelay(transitionLength);
-                prevHeadMaterial.DOFloat(0.76f, "_RimPower", 2f).SetDelay(transitionLength + 0.4f);
+                Material headMaterial = tutAI.MainHead.transform.Find("Enemy_01").GetComponent<MeshRenderer>().material;
+                headMaterial.DOFloat(0.76f, "_RimPower", transitionLength).SetDelay(0.1f);
+                headMaterial.DOFloat(1.6f, "_RimPower", 0.4f).SetDelay(transitionLength);
+                headMaterial.DOFloat(0.76f, "_RimPower", 2f).SetDelay(transitionLength + 0.4f);
                 
                 tutAI.transform.DOMoveY(-1, transitionLength+1, false).SetRelative(true)
                     .OnComplete(() =>
