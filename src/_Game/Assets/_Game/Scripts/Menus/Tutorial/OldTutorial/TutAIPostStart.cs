@@ -147,10 +147,10 @@ public class TutAIPostStart : StateMachineBehaviour
 
         if(CheckPlayerLooking)
         {
-            Vector3 v1 = OVRHandData.centerEye.forward;
-            Vector3 v2 = gameObject.transform.position - OVRHandData.centerEye.position;
+            Vector3 playerLookVector = OVRHandData.centerEye.forward;
+            Vector3 playerRobotVector = gameObject.transform.position - OVRHandData.centerEye.position;
 
-            if(Vector3.Angle(v1, v2) < 30)
+            if(Vector3.Angle(playerLookVector, playerRobotVector) < 30)
             {
                 tutAI.AddTextBox(new Vector3(0, 1.7f, 1), new Vector3(2.4f, 0.8f, 0.2f), new Vector3(0.025f, 0.025f, 0.025f),
                     "I'll be your guide!", 1);
