@@ -48,14 +48,14 @@ public class TutAIShowDescription : StateMachineBehaviour
 
             if (tutAI.LeftHand.GetHeldElements().Count > 0)
             {
-                ShowOrbDescription state = (tutAI.LeftHand.GetHeldElements()[0] as GameObject).GetComponent<ShowOrbDescription>();
-                HasShownFully = state.HasShownFully;
+                ShowOrbDescription orbDescription = (tutAI.LeftHand.GetHeldElements()[0] as GameObject).GetComponent<ShowOrbDescription>();
+                HasShownFully = orbDescription.HasShownFully;
                 wasOnLeft = true;
             }
             else if (tutAI.RightHand.GetHeldElements().Count > 0)
             {
-                ShowOrbDescription state = (tutAI.RightHand.GetHeldElements()[0] as GameObject).GetComponent<ShowOrbDescription>();
-                HasShownFully = state.HasShownFully;
+                ShowOrbDescription orbDescription = (tutAI.RightHand.GetHeldElements()[0] as GameObject).GetComponent<ShowOrbDescription>();
+                HasShownFully = orbDescription.HasShownFully;
                 wasOnLeft = false;
             }
 
