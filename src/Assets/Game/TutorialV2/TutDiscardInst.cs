@@ -85,12 +85,12 @@ public class TutDiscardInst : MonoBehaviour
                 return;                
             }
 
-            float PercentageToDisplay = -handAccel.y / 25f;
+            float powerFraction = -handAccel.y / 25f;
 
-            int percentageToDisplay = (int)(PercentageToDisplay * 100);
+            int percentageToDisplay = (int)(powerFraction * 100);
             percentageToDisplay = percentageToDisplay < 0 ? 0 : percentageToDisplay;
 
-            int barsToFill = (int)(PercentageToDisplay * (PowerBar.childCount));
+            int barsToFill = (int)(powerFraction * (PowerBar.childCount));
             for (int i = 0; i < PowerBar.childCount; ++i)
             {
                 var mr = PowerBar.GetChild(i).GetComponent<MeshRenderer>();
