@@ -15,7 +15,7 @@ public class RightFlickExample : MonoBehaviour
     TextMesh FlickTextMesh;
     Transform FlickStick;
     float FlickStickOriginalX;
-    Transform LeftHandAnchor;
+    Transform RightHandAnchor;
 
     L_HandMovementV2 LeftHand;
     float HandToMeTimer = 0f;
@@ -26,8 +26,8 @@ public class RightFlickExample : MonoBehaviour
 
     void Start()
     {
-        LeftHandAnchor = transform.FindRecurse("RightHandAnchor");
-        anim = LeftHandAnchor.GetComponent<Animation>();
+        RightHandAnchor = transform.FindRecurse("RightHandAnchor");
+        anim = RightHandAnchor.GetComponent<Animation>();
         CurrentFlickState = 0;
         FireOrb = transform.FindRecurse("FireOrb");
         FireOrbParent = FireOrb.parent;
@@ -43,8 +43,8 @@ public class RightFlickExample : MonoBehaviour
         FlickStickOriginalX = FlickStick.localScale.x;
         FlickStick.localScale = FlickStick.localScale.ChangeX(0);
 
-        LeftHandAnchor.localScale = Vector3.zero;
-        LeftHandAnchor.DOScale(1, 2).OnComplete(()=>anim.Play());
+        RightHandAnchor.localScale = Vector3.zero;
+        RightHandAnchor.DOScale(1, 2).OnComplete(()=>anim.Play());
         anim.Stop();
     }
     void DelayInit(){
@@ -68,7 +68,7 @@ public class RightFlickExample : MonoBehaviour
 
     public void HideStick(){
         FlickStick.DOScaleX(0,0.5f);
-        LeftHandAnchor.DOScale(0, 1);
+        RightHandAnchor.DOScale(0, 1);
 
     }
     // Update is called once per frame
@@ -83,7 +83,7 @@ public class RightFlickExample : MonoBehaviour
             CurrentFlickState = 1;
         }
         if(CurrentFlickState == 1 && t > 0.525f){
-            var right = LeftHandAnchor.right;
+            var right = RightHandAnchor.right;
             FireOrb.parent = null;
             FireOrb.DOScale(0, 0.4f);
             FireOrb.DOMove(right * -2, 0.4f).SetRelative(true).SetEase(Ease.OutSine);
@@ -115,6 +115,6 @@ public class RightFlickExample : MonoBehaviour
     }
     public void Deinit(){
         FlickStick.DOScaleX(0,0.5f);
-        LeftHandAnchor.DOScale(0, 0.5f);
+        RightHandAnchor.DOScale(0, 0.5f);
     }
 }
