@@ -15,27 +15,27 @@ public partial class TutorialAI : MonoBehaviour
 
     public void AddTextBox(Vector3 localPos, Vector3 boxSize, Vector3 textSize, string text)
     {
-        GameObject textObj = Instantiate(boxPrefab);
+        GameObject boxObj = Instantiate(boxPrefab);
+        boxObj.SetActive(true);
+        boxObj.transform.parent = PlayerChild.transform;
+        boxObj.transform.localPosition = Vector3.zero;
+        boxObj.transform.localScale = Vector3.zero;
+        boxObj.transform.forward = transform.forward;
+
+        GameObject textObj = Instantiate(textPrefab);
         textObj.SetActive(true);
         textObj.transform.parent = PlayerChild.transform;
         textObj.transform.localPosition = Vector3.zero;
         textObj.transform.localScale = Vector3.zero;
+        textObj.GetComponent<TextMesh>().text = text;
         textObj.transform.forward = transform.forward;
 
-        GameObject textObj2 = Instantiate(textPrefab);
-        textObj2.SetActive(true);
-        textObj2.transform.parent = PlayerChild.transform;
-        textObj2.transform.localPosition = Vector3.zero;
-        textObj2.transform.localScale = Vector3.zero;
-        textObj2.GetComponent<TextMesh>().text = text;
-        textObj2.transform.forward = transform.forward;
-
         var tsec = 0.4f;
-        textObj.transform.DOScale(boxSize, tsec);
-        textObj.transform.DOLocalMove(localPos, tsec);
+        boxObj.transform.DOScale(boxSize, tsec);
+        boxObj.transform.DOLocalMove(localPos, tsec);
 
-        textObj2.transform.DOScale(textSize, tsec);
-        textObj2.transform.DOLocalMove(localPos, tsec);
+        textObj.transform.DOScale(textSize, tsec);
+        textObj.transform.DOLocalMove(localPos, tsec);
 
         if (textBoxList.Count > 0)
         {
@@ -56,7 +56,7 @@ public partial class TutorialAI : MonoBehaviour
             textBoxList.RemoveAt(0);
         }
 
-        TextBox tb = new TextBox(textObj , textObj2);
+        TextBox tb = new TextBox(boxObj , textObj);
         textBoxList.Add(tb);
     }
 
