@@ -226,11 +226,11 @@ public class MenuHandBehavior : MonoBehaviour
             }
         }
 
-        Vector3 vel = OVRInput.GetLocalControllerAcceleration(isLeftHand ? OVRInput.Controller.LTouch : OVRInput.Controller.RTouch);
+        Vector3 acceleration = OVRInput.GetLocalControllerAcceleration(isLeftHand ? OVRInput.Controller.LTouch : OVRInput.Controller.RTouch);
         if (orb != null
-            && -vel.y > 25f)
+            && -acceleration.y > 25f)
         {
-            if (Vector3.Dot(vel.normalized, Vector3.down) < 0.8f)
+            if (Vector3.Dot(acceleration.normalized, Vector3.down) < 0.8f)
             {
                 return;
             }
