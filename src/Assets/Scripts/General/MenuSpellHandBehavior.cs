@@ -6,14 +6,14 @@ public class MenuSpellHandBehavior : MonoBehaviour
     public bool isLeftHand;
     public Transform handPivot;
     private GameObject spell;
-    float last_accel;
+    float lastSpeed;
     public GameObject[] spells;
     float threshold = 1.15f;
 
     // Start is called before the first frame update
     void Start()
     {
-        last_accel = 0f;
+        lastSpeed = 0f;
     }
 
     // Update is called once per frame
@@ -24,13 +24,13 @@ public class MenuSpellHandBehavior : MonoBehaviour
             return;
         }
 
-        float accel = OVRInput.GetLocalControllerVelocity(isLeftHand ? OVRInput.Controller.LTouch : OVRInput.Controller.RTouch).magnitude;
+        float speed = OVRInput.GetLocalControllerVelocity(isLeftHand ? OVRInput.Controller.LTouch : OVRInput.Controller.RTouch).magnitude;
         Vector4 throwVelocity = transform.root.localToWorldMatrix * OVRInput.GetLocalControllerVelocity(isLeftHand ? OVRInput.Controller.LTouch : OVRInput.Controller.RTouch);
         Transform head = transform.parent.Find("CenterEyeAnchor");
 
-        if (accel > last_accel
-            && accel < last_accel * (threshold * (1.4f - PlayerPrefs.GetFloat("Throw Threshold") * 0.5f))
-            && accel > 2.5f
+        if (speed > lastSpeed
+            && speed < lastSpeed * (threshold * (1.4f - PlayerPrefs.GetFloat("Throw Threshold") * 0.5f))
+            && speed > 2.5f
             && Vector3.Dot(-head.forward, throwVelocity) < 0.0f)
         {
             spell.transform.SetParent(null);
@@ -45,7 +45,7 @@ public class MenuSpellHandBehavior : MonoBehaviour
             GetComponent<MenuHandBehavior>().UpdateHand = true;
         }
 
-        last_accel = accel;
+        lastSpeed = speed;
     }
 
     public void AddRandomSpell()
