@@ -38,9 +38,7 @@ public class MenuSpellHandBehavior : MonoBehaviour
             DOTween.To(() => { return thrownCollider.radius; },
                     x => { thrownCollider.radius = x; },
                     thrownCollider.radius * 2f, 0.1f);
-            string layer = "Blue Orbs";
-
-            spell.GetComponent<BallBehaviour>().Throw(throwVelocity, LayerMask.NameToLayer(layer), !isLeftHand, false);
+            spell.GetComponent<BallBehaviour>().Throw(throwVelocity, LayerMask.NameToLayer("Blue Orbs"), !isLeftHand, false);
             spell = null;
             GetComponent<MenuHandBehavior>().UpdateHand = true;
         }
