@@ -68,7 +68,7 @@ public class MyNetworkManager : NetworkManager
 	//Similar to an ID_REGISTRY where a key stores a gameObject
 	Dictionary<int, GameObject> networkObjects;
 	//Used to store the InstanceID of the GameObject pointing to its ID in networkObjects
-	Dictionary<int, int> networkObjectsTopeng;
+	Dictionary<int, int> networkObjectIDs;
 
 	//id_counter for networkObjects' keys
 	int id_counter = 0;
@@ -94,7 +94,7 @@ public class MyNetworkManager : NetworkManager
 	void Start() {
 		instance = this;
 		networkObjects = new Dictionary<int, GameObject>();
-		networkObjectsTopeng = new Dictionary<int, int>();
+		networkObjectIDs = new Dictionary<int, int>();
 		networkIDRelation = new Dictionary<int, int>();
 		tempObjects = new Queue<GameObject>();
 
@@ -570,7 +570,7 @@ public class MyNetworkManager : NetworkManager
 		writer.StartMessage((short)NetworkID.NETWORK_SPAWN);
 
 		networkObjects[id_counter] = go;
-		networkObjectsTopeng[go.GetInstanceID()] = id_counter;
+		networkObjectIDs[go.GetInstanceID()] = id_counter;
 
 		writer.Write(id_counter++);
 		writer.Write(go.GetComponent<MyNetworkObject>().ServerAuthority);
@@ -607,7 +607,7 @@ public class MyNetworkManager : NetworkManager
 		writer.FinishMessage();
 
 		networkObjects[id_counter] = go;
-		networkObjectsTopeng[go.GetInstanceID()] = id_counter++;
+		networkObjectIDs[go.GetInstanceID()] = id_counter++;
 
 		partner.SendWriter(writer, 0);
 	}
@@ -623,9 +623,9 @@ public class MyNetworkManager : NetworkManager
 	}
 
 	public void NetworkTransformUpdate(GameObject go, bool updateRotation = false, bool updateScale = false) {
-		if (partner == null || !networkObjectsTopeng.ContainsKey(go.GetInstanceID())) return;
+		if (partner == null || !networkObjectIDs.ContainsKey(go.GetInstanceID())) return;
 
-		int id = networkObjectsTopeng[go.GetInstanceID()];
+		int id = networkObjectIDs[go.GetInstanceID()];
 		if (!networkIDRelation.ContainsKey(id)) return;
 
 		NetworkWriter writer = new NetworkWriter();
@@ -649,9 +649,9 @@ public class MyNetworkManager : NetworkManager
 	}
 
 	public void NetworkChildTransformUpdate(GameObject parent, GameObject go, int childID, bool updateRotation = false, bool updateScale = false) {
-		if (partner == null || !networkObjectsTopeng.ContainsKey(parent.GetInstanceID())) return;
+		if (partner == null || !networkObjectIDs.ContainsKey(parent.GetInstanceID())) return;
 
-		int id = networkObjectsTopeng[parent.GetInstanceID()];
+		int id = networkObjectIDs[parent.GetInstanceID()];
 		if (!networkIDRelation.ContainsKey(id)) return;
 
 		NetworkWriter writer = new NetworkWriter();
@@ -676,9 +676,9 @@ public class MyNetworkManager : NetworkManager
 	}
 
 	public void NetworkRigidbodyUpdate(GameObject go, bool updateRotation = false) {
-		if (partner == null || !networkObjectsTopeng.ContainsKey(go.GetInstanceID())) return;
+		if (partner == null || !networkObjectIDs.ContainsKey(go.GetInstanceID())) return;
 
-		int id = networkObjectsTopeng[go.GetInstanceID()];
+		int id = networkObjectIDs[go.GetInstanceID()];
 		if (!networkIDRelation.ContainsKey(id)) return;
 
 		NetworkWriter writer = new NetworkWriter();
@@ -706,9 +706,9 @@ public class MyNetworkManager : NetworkManager
 			return;
 		}
 
-		if (!networkObjectsTopeng.ContainsKey(go.GetInstanceID())) return;
+		if (!networkObjectIDs.ContainsKey(go.GetInstanceID())) return;
 		
-		int id = networkObjectsTopeng[go.GetInstanceID()];
+		int id = networkObjectIDs[go.GetInstanceID()];
 		if (!networkIDRelation.ContainsKey(id)) return;
 
 		NetworkWriter writer = new NetworkWriter();
@@ -732,9 +732,9 @@ public class MyNetworkManager : NetworkManager
 	}
 
 	public void NetworkPlasmaRing(GameObject go) {
-		if (!networkObjectsTopeng.ContainsKey(go.GetInstanceID())) return;
+		if (!networkObjectIDs.ContainsKey(go.GetInstanceID())) return;
 
-		int id = networkObjectsTopeng[go.GetInstanceID()];
+		int id = networkObjectIDs[go.GetInstanceID()];
 		if (!networkIDRelation.ContainsKey(id)) return;
 
 		NetworkWriter writer = new NetworkWriter();
@@ -951,7 +951,7 @@ public class MyNetworkManager : NetworkManager
 		go.GetComponent<MyNetworkObject>().RemoveLocalPlayer();
 
 		networkObjects[id_counter] = go;
-		networkObjectsTopeng[go.GetInstanceID()] = id_counter;
+		networkObjectIDs[go.GetInstanceID()] = id_counter;
 
 		networkIDRelation[id_counter] = id;
 
@@ -1061,7 +1061,7 @@ public class MyNetworkManager : NetworkManager
 
 		GameObject go = networkObjects[id];
 		if (go) {
-			networkObjectsTopeng.Remove(go.GetInstanceID());
+			networkObjectIDs.Remove(go.GetInstanceID());
 			Destroy(go);
 		}
 		networkObjects.Remove(id);
@@ -1118,7 +1118,7 @@ public class MyNetworkManager : NetworkManager
 
 		//Create Orb
 		networkObjects[id_counter] = go;
-		networkObjectsTopeng[go.GetInstanceID()] = id_counter;
+		networkObjectIDs[go.GetInstanceID()] = id_counter;
 
 		networkIDRelation[id_counter] = svrID;
 
