@@ -421,10 +421,10 @@ public class MyNetworkManager : NetworkManager
 
 		playerHP.StartGame();
 
-		Vector3 argh = new Vector3(0f, 2f, -8.47f);
+		Vector3 startPosition = new Vector3(0f, 2f, -8.47f);
 
 		if (isServer) {
-			ctrEye.transform.root.position = argh;
+			ctrEye.transform.root.position = startPosition;
 
 			foreach (LightShaftFaceObject x in blueLights) {
 				x.target = ctrEye.transform;
@@ -433,8 +433,8 @@ public class MyNetworkManager : NetworkManager
 				x.target = ctrCube.transform;
 			}
 		} else {
-			argh.z *= -1f;
-			ctrEye.transform.root.position = argh;
+			startPosition.z *= -1f;
+			ctrEye.transform.root.position = startPosition;
 
 			foreach (LightShaftFaceObject x in redLights) {
 				x.target = ctrEye.transform;
@@ -1089,7 +1089,7 @@ public class MyNetworkManager : NetworkManager
 			return;
 		}
 
-		bool angularVelocity = msg.reader.ReadBoolean();
+		bool updateRotation = msg.reader.ReadBoolean();
 		bool useGravity = msg.reader.ReadBoolean();
 		Vector3 pos = msg.reader.ReadVector3();
 		Vector3 velocity = msg.reader.ReadVector3();
@@ -1100,7 +1100,7 @@ public class MyNetworkManager : NetworkManager
 		go.GetComponent<Rigidbody>().velocity = velocity;
 		go.GetComponent<Rigidbody>().useGravity = useGravity;
 
-		if (angularVelocity) {
+		if (updateRotation) {
 			Quaternion rot = msg.reader.ReadQuaternion();
 			Vector3 angVel = msg.reader.ReadVector3();
 
