@@ -49,10 +49,7 @@ public class BallManager : MonoBehaviour
 
     public GameObject Combine(SpellInfo a, SpellInfo b)
     {
-        int baseType = (int)a.type;
-        int modifierType = (int)b.type;
-
-        switch (baseType | modifierType)
+        switch ((int)a.type | (int)b.type)
         {
             case 1:
                 return (GameObject.Instantiate(Fireball));
@@ -112,9 +109,9 @@ public class BallManager : MonoBehaviour
                 }
                 if (BallPathPrefab)
                 {
-                    GameObject bgo = GameObject.Instantiate(BallPathPrefab);
+                    GameObject ballPath = GameObject.Instantiate(BallPathPrefab);
                     behaviour.AddCurrentPositionToList();
-                    bgo.GetComponent<ShowLinePath>().PositionList = behaviour.GetPositionList();
+                    ballPath.GetComponent<ShowLinePath>().PositionList = behaviour.GetPositionList();
                 }
             }
         }
@@ -145,9 +142,9 @@ public class BallManager : MonoBehaviour
 
                 if (BallPathPrefab)
                 {
-                    GameObject bgo = GameObject.Instantiate(BallPathPrefab);
+                    GameObject ballPath = GameObject.Instantiate(BallPathPrefab);
                     behaviour.AddCurrentPositionToList();
-                    bgo.GetComponent<ShowLinePath>().PositionList = behaviour.GetPositionList();
+                    ballPath.GetComponent<ShowLinePath>().PositionList = behaviour.GetPositionList();
                 }
             }
         }
@@ -180,18 +177,18 @@ public class BallManager : MonoBehaviour
             Transform tf)
     {
         GameObject lightCopy = new GameObject();
-        Light l = lightCopy.AddComponent<Light>();
+        Light copyLight = lightCopy.AddComponent<Light>();
         Transform lightCopyTF = lightCopy.GetComponent<Transform>();
         lightCopyTF.position = tf.position;
-        l.type = LightType.Point;
-        Light il = tf.GetComponent<Light>();
-        l.range = il.range;
-        l.color = il.color;
-        l.renderMode = il.renderMode;
-        l.intensity = il.intensity;
-        l.shadows = il.shadows;
-        l.cullingMask = il.cullingMask;
-        l.DOIntensity(0f, 0.5f).OnComplete(() =>
+        copyLight.type = LightType.Point;
+        Light ballLight = tf.GetComponent<Light>();
+        copyLight.range = ballLight.range;
+        copyLight.color = ballLight.color;
+        copyLight.renderMode = ballLight.renderMode;
+        copyLight.intensity = ballLight.intensity;
+        copyLight.shadows = ballLight.shadows;
+        copyLight.cullingMask = ballLight.cullingMask;
+        copyLight.DOIntensity(0f, 0.5f).OnComplete(() =>
         {
             Destroy(lightCopy);
         });
@@ -226,34 +223,34 @@ public class BallManager : MonoBehaviour
                         {
                             if (!mnm.IsServer())
                             {
-                                Vector3 hitPointLocal = collision.contacts[0].point;
+                                Vector3 hitPoint = collision.contacts[0].point;
                                 Vector3 normal = collision.contacts[0].normal;
-                                Vector3 velLocal = tf.GetComponent<Rigidbody>().velocity;
-                                velLocal = velLocal.normalized;
-                                velLocal = velLocal - Vector3.Project(velLocal, normal);
-                                velLocal = velLocal.normalized;
-                                mnm.NetworkSpawnIcewall(hitPointLocal, Quaternion.LookRotation(velLocal, normal));
+                                Vector3 direction = tf.GetComponent<Rigidbody>().velocity;
+                                direction = direction.normalized;
+                                direction = direction - Vector3.Project(direction, normal);
+                                direction = direction.normalized;
+                                mnm.NetworkSpawnIcewall(hitPoint, Quaternion.LookRotation(direction, normal));
                             }
                             else
                             {
-                                Vector3 hitPointLocal = collision.contacts[0].point;
+                                Vector3 hitPoint = collision.contacts[0].point;
                                 Vector3 normal = collision.contacts[0].normal;
-                                Vector3 velLocal = tf.GetComponent<Rigidbody>().velocity;
-                                velLocal = velLocal.normalized;
-                                velLocal = velLocal - Vector3.Project(velLocal, normal);
-                                velLocal = velLocal.normalized;
-                                Instantiate(FrostbiteEffect, hitPointLocal, Quaternion.LookRotation(velLocal, normal));
+                                Vector3 direction = tf.GetComponent<Rigidbody>().velocity;
+                                direction = direction.normalized;
+                                direction = direction - Vector3.Project(direction, normal);
+                                direction = direction.normalized;
+                                Instantiate(FrostbiteEffect, hitPoint, Quaternion.LookRotation(direction, normal));
                             }
                         }
                         else
                         {
-                            Vector3 hitPointLocal = collision.contacts[0].point;
+                            Vector3 hitPoint = collision.contacts[0].point;
                             Vector3 normal = collision.contacts[0].normal;
-                            Vector3 velLocal = tf.GetComponent<Rigidbody>().velocity;
-                            velLocal = velLocal.normalized;
-                            velLocal = velLocal - Vector3.Project(velLocal, normal);
-                            velLocal = velLocal.normalized;
-                            Instantiate(FrostbiteEffect, hitPointLocal, Quaternion.LookRotation(velLocal, normal));
+                            Vector3 direction = tf.GetComponent<Rigidbody>().velocity;
+                            direction = direction.normalized;
+                            direction = direction - Vector3.Project(direction, normal);
+                            direction = direction.normalized;
+                            Instantiate(FrostbiteEffect, hitPoint, Quaternion.LookRotation(direction, normal));
                         }
                     }
                     else
