@@ -50,11 +50,11 @@ public class ConcentratedPlasma : MonoBehaviour
                 return;
 
             float radius = ring.localScale.x * transform.localScale.x;
-            Collider[] hitObjects = Physics.OverlapSphere(this.gameObject.transform.position, radius);
-            foreach (Collider hitCollider in hitObjects)
+            Collider[] hitColliders = Physics.OverlapSphere(this.gameObject.transform.position, radius);
+            foreach (Collider hitCollider in hitColliders)
             {
-                GameObject col = hitCollider.gameObject;
-                if (col.tag == "PlayerCore")
+                GameObject hitObject = hitCollider.gameObject;
+                if (hitObject.tag == "PlayerCore")
                 {
                     float dist = (hitCollider.ClosestPoint(transform.position) - transform.position).magnitude;
                     Debug.Log(dist);
@@ -73,7 +73,7 @@ public class ConcentratedPlasma : MonoBehaviour
                         tutorial.GetComponent<TutorialV2>().BlueTakeDamage((int)damage, true);
                     }
                 }
-                else if (col.tag == "EnemyCore")
+                else if (hitObject.tag == "EnemyCore")
                 {
                     float dist = (hitCollider.ClosestPoint(transform.position) - transform.position).magnitude;
                     float damage = dist < 0.72f ? 15 : 15 * Mathf.Clamp((radius - dist) / radius, 0.07f, 1.00f);
@@ -91,9 +91,9 @@ public class ConcentratedPlasma : MonoBehaviour
                         tutorial.GetComponent<TutorialV2>().RedTakeDamage((int)damage, true);
                     }
                 }
-                else if (col.tag == "Icewall")
+                else if (hitObject.tag == "Icewall")
                 {
-                    Destroy(col);
+                    Destroy(hitObject);
                 }
             }
         }));
