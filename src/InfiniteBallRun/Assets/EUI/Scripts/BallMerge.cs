@@ -192,18 +192,16 @@ public class BallMerge : MonoBehaviour {
             lHandMovement.ElementManager.EnemyOrbConsumed(otherBallObject.gameObject);
         }
 
-        SpellInfo left = gameObject.GetComponent<BallBehaviour>().info;
-        SpellInfo right = otherBallObject.gameObject.GetComponent<BallBehaviour>().info;
+        SpellInfo thisInfo = gameObject.GetComponent<BallBehaviour>().info;
+        SpellInfo otherInfo = otherBallObject.gameObject.GetComponent<BallBehaviour>().info;
 
-        GameObject handBall = BallManager.GetInstance().Combine(left, right);
-        GameObject armBall = BallManager.GetInstance().Combine(left, right);
+        GameObject leftHandSpell = BallManager.GetInstance().Combine(thisInfo, otherInfo);
+        GameObject rightHandSpell = BallManager.GetInstance().Combine(thisInfo, otherInfo);
 
-        handBall.transform.position = sharedPos;
-        armBall.transform.position = sharedPos;
+        leftHandSpell.transform.position = sharedPos;
+        rightHandSpell.transform.position = sharedPos;
 
-        int leftVal = (int)left.type;
-        int rightVal = (int)right.type;
-        int valueCombined = leftVal | rightVal;
+        int valueCombined = (int)thisInfo.type | (int)otherInfo.type;
         MergeCount[valueCombined]++;
 
         if (StatsManager.instance) {
@@ -211,11 +209,11 @@ public class BallMerge : MonoBehaviour {
         }
 
         //combination effect
-        SFXManager.PlayCombineEffect(handBall, (SFXManager.CombineEffect)(valueCombined - 1));
+        SFXManager.PlayCombineEffect(leftHandSpell, (SFXManager.CombineEffect)(valueCombined - 1));
         RFXManager.Rumble(RFXManager.OnCombineClip);
 
-        lHandMovement.CombineSuccessful(handBall);
-        rHandMovement.CombineSuccessful(armBall);
+        lHandMovement.CombineSuccessful(leftHandSpell);
+        rHandMovement.CombineSuccessful(rightHandSpell);
 
         LeftCombinationChatterScript.DetachFromParent();
         RightCombinationChatterScript.DetachFromParent();
