@@ -26,16 +26,16 @@ public class EnemyAI : MonoBehaviour
     {
         for (int i = 0; i < 3; ++i)
         {
-            Vector3 outPosition = new Vector3(1.0f, 6.0f, 1.0f);
+            Vector3 launchDirection = new Vector3(1.0f, 6.0f, 1.0f);
             if (Random.value < 0.5)
             {
-                outPosition.x = (Random.value + 1.0f) * 2.0f;
+                launchDirection.x = (Random.value + 1.0f) * 2.0f;
             }
             else
             {
-                outPosition.x = -(Random.value + 1.0f) * 2.0f;
+                launchDirection.x = -(Random.value + 1.0f) * 2.0f;
             }
-            outPosition = outPosition.normalized;
+            launchDirection = launchDirection.normalized;
 
             Vector3 target = new Vector3();
             target.x = Random.Range(TargetBoxMin.x, TargetBoxMax.x);
@@ -44,7 +44,7 @@ public class EnemyAI : MonoBehaviour
 
             GameObject currProj = Instantiate(ProjectilePrefab);
             currProj.transform.position = this.transform.position;
-            currProj.GetComponent<HomingMissile>().StartHoming(outPosition, target);
+            currProj.GetComponent<HomingMissile>().StartHoming(launchDirection, target);
         }
     }
 }
