@@ -34,15 +34,15 @@ public class SanctuaryEffect : MonoBehaviour
         else
         {
             GameObject tut_go = GameObject.Find("TutorialV2");
-            TutorialV2 script = tut_go.GetComponent<TutorialV2>();
+            TutorialV2 tutorial = tut_go.GetComponent<TutorialV2>();
 
             if (side == Sides.Blue)
             {
-                fn = script.BlueTakeDamage;
+                fn = tutorial.BlueTakeDamage;
             }
             else
             {
-                fn = script.RedTakeDamage;
+                fn = tutorial.RedTakeDamage;
             }
         }
     }

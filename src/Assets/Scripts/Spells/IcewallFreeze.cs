@@ -51,7 +51,7 @@ public class IcewallFreeze : MonoBehaviour
         else
         {
             GameObject tut_go = GameObject.Find("TutorialV2");
-            TutorialV2 script = tut_go.GetComponent<TutorialV2>();
+            TutorialV2 tutorial = tut_go.GetComponent<TutorialV2>();
 
             Collider[] hitColliders = Physics.OverlapSphere(transform.position, Radius);
             for (int i = 0; i < hitColliders.Length; i++)
@@ -66,11 +66,11 @@ public class IcewallFreeze : MonoBehaviour
                     DamageSpawner.AddRedDamage(Damage);
                     if (MyNetworkManager.GetInstance() == null)
                     {
-                        script.BlueTakeDamage(Damage);
+                        tutorial.BlueTakeDamage(Damage);
                     }
                     else if (GetComponent<MyNetworkObject>().IsLocalPlayer())
                     {
-                        script.BlueTakeDamage(Damage);
+                        tutorial.BlueTakeDamage(Damage);
                     }
                 }
                 else if (hitColliders[i].gameObject.tag == "EnemyCore")
@@ -78,11 +78,11 @@ public class IcewallFreeze : MonoBehaviour
                     DamageSpawner.AddBlueDamage(Damage);
                     if (MyNetworkManager.GetInstance() == null)
                     {
-                        script.RedTakeDamage(Damage);
+                        tutorial.RedTakeDamage(Damage);
                     }
                     else if (GetComponent<MyNetworkObject>().IsLocalPlayer())
                     {
-                        script.RedTakeDamage(Damage);
+                        tutorial.RedTakeDamage(Damage);
                     }
                 }
             }
