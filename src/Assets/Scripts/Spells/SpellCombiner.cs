@@ -32,24 +32,24 @@ public class SpellCombiner : MonoBehaviour
             return;
         }
 
-        SpellCombiner script = other.GetComponent<SpellCombiner>();
-        if (script && (script.info.type == info.type && gameObject.layer == other.gameObject.layer) && !isCombined && !script.isCombined)
+        SpellCombiner otherCombiner = other.GetComponent<SpellCombiner>();
+        if (otherCombiner && (otherCombiner.info.type == info.type && gameObject.layer == other.gameObject.layer) && !isCombined && !otherCombiner.isCombined)
         {
             Destroy(transform.parent.gameObject);
             Destroy(other.transform.parent.gameObject);
             isCombined = true;
-            script.isCombined = true;
+            otherCombiner.isCombined = true;
 
             switch (info.type)
             {
                 case SpellInfo.SpellType.OVERLOAD:
                     {
                         Vector3 pos = (this.transform.position + other.transform.position) / 2.0f;
-                        GameObject tmp_go = Instantiate(BigOverload, pos, Quaternion.identity);
+                        GameObject bigOverload = Instantiate(BigOverload, pos, Quaternion.identity);
                         Instantiate(BigOverloadEffect, pos, Quaternion.identity);
                         Vector3 vel = (this.transform.parent.GetComponent<Rigidbody>().velocity / BallBehaviour.Velocity_Boost + other.transform.parent.gameObject.GetComponent<Rigidbody>().velocity / BallBehaviour.Velocity_Boost) / 2.0f;
-                        tmp_go.GetComponent<BallBehaviour>().Throw(vel, this.transform.parent.gameObject.layer, true, false);
-                        tmp_go.GetComponent<BallBehaviour>().OwnerTag = this.transform.parent.GetComponent<BallBehaviour>().OwnerTag;
+                        bigOverload.GetComponent<BallBehaviour>().Throw(vel, this.transform.parent.gameObject.layer, true, false);
+                        bigOverload.GetComponent<BallBehaviour>().OwnerTag = this.transform.parent.GetComponent<BallBehaviour>().OwnerTag;
                     } break;
             }
         }
