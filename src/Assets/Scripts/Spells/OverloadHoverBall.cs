@@ -39,8 +39,8 @@ public class OverloadHoverBall : MonoBehaviour
         else
             _timer -= Time.deltaTime;
 
-        float tmp = Random.Range(0.4f, 0.5f);
-        transform.localScale = new Vector3(tmp, tmp, tmp);
+        float size = Random.Range(0.4f, 0.5f);
+        transform.localScale = new Vector3(size, size, size);
 
         _renderer.material.SetFloat("_DissolveAmount", _appearValue);
     }
