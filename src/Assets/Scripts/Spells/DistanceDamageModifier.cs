@@ -9,13 +9,13 @@ public class DistanceDamageModifier : BaseModifier
 
     public override bool OnActivate(GameObject spell)
     {
-        timeNow = Time.time;
+        activationTime = Time.time;
         return true;
     }
 
     public override bool OnCollision(Collision collision, GameObject spell, bool previous)
     {
-        float time = Time.time - timeNow;
+        float time = Time.time - activationTime;
 
         spell.GetComponent<BallBehaviour>().DamageMultiplier = time * damageBoost;
         return false;
@@ -26,6 +26,6 @@ public class DistanceDamageModifier : BaseModifier
         return new DistanceDamageModifier();
     }
 
-    private float timeNow;
+    private float activationTime;
     private float damageBoost = 2.5f;
 }
