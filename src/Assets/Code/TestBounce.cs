@@ -20,8 +20,7 @@ public class TestBounce : MonoBehaviour
             return;
         }
 
-        var transform_pos = TargetObject.transform.position;
-        var difference = transform_pos - transform.position;
+        var difference = TargetObject.transform.position - transform.position;
 
         GetComponent<Rigidbody>().AddForce(kValue * difference - bValue * GetComponent<Rigidbody>().velocity);
     }
