@@ -445,8 +445,8 @@ public class WinLoseLogic : MonoBehaviour {
         GameObject scoreScreen;
         GameObject lights;
         if (winner == owner) {
-            scoreScreen = Instantiate (winScoreScreen) as GameObject;
-            lights = Instantiate (winLight) as GameObject;
+            scoreScreen = Instantiate (winScoreScreen);
+            lights = Instantiate (winLight);
             lights.transform.localScale = new Vector3 (0.0f, initLightScale.y, 0.0f);
             scoreScreen.transform.localScale = new Vector3 ();
             Transform winText = scoreScreen.transform.Find ("WinText");
@@ -455,8 +455,8 @@ public class WinLoseLogic : MonoBehaviour {
             winText.DOScale (winTextScale, 0.5f).SetEase (Ease.OutBounce).SetDelay (1.5f);
             SFXManager.PlaySFX (lights, SFXManager.instance.FireworksSFX);
         } else {
-            scoreScreen = Instantiate (loseScoreScreen) as GameObject;
-            lights = Instantiate (loseLight) as GameObject;
+            scoreScreen = Instantiate (loseScoreScreen);
+            lights = Instantiate (loseLight);
             lights.transform.localScale = new Vector3 (0.0f, initLightScale.y, 0.0f);
             scoreScreen.transform.localScale = new Vector3 ();
             Transform loseText = scoreScreen.transform.Find ("LoseText");
@@ -515,9 +515,9 @@ public class WinLoseLogic : MonoBehaviour {
     void Showdpm () {
         GameObject dpmScreen;
         if (winner == owner) {
-            dpmScreen = Instantiate (winDpmScreen) as GameObject;
+            dpmScreen = Instantiate (winDpmScreen);
         } else {
-            dpmScreen = Instantiate (loseDpmScreen) as GameObject;
+            dpmScreen = Instantiate (loseDpmScreen);
         }
         Display (dpmScreen);
         TweenDpmScreen (dpmScreen.transform);
@@ -563,9 +563,9 @@ public class WinLoseLogic : MonoBehaviour {
     void ShowDamage () {
         GameObject dmgScreen;
         if (winner == owner) {
-            dmgScreen = Instantiate (winDmgScreen) as GameObject;
+            dmgScreen = Instantiate (winDmgScreen);
         } else {
-            dmgScreen = Instantiate (loseDmgScreen) as GameObject;
+            dmgScreen = Instantiate (loseDmgScreen);
         }
         Display (dmgScreen);
         TweenDmgScreen (dmgScreen.transform);
@@ -618,9 +618,9 @@ public class WinLoseLogic : MonoBehaviour {
     void ShowDamageTaken () {
         GameObject dmgTakenScreen;
         if (winner == owner) {
-            dmgTakenScreen = Instantiate (winDmgTakenScreen) as GameObject;
+            dmgTakenScreen = Instantiate (winDmgTakenScreen);
         } else {
-            dmgTakenScreen = Instantiate (loseDmgTakenScreen) as GameObject;
+            dmgTakenScreen = Instantiate (loseDmgTakenScreen);
         }
         Display (dmgTakenScreen);
         TweenDmgTakenScreen (dmgTakenScreen.transform);
@@ -674,9 +674,9 @@ public class WinLoseLogic : MonoBehaviour {
     void ShowHeadShot () {
         GameObject hsScreen;
         if (winner == owner) {
-            hsScreen = Instantiate (winHeadShotScreen) as GameObject;
+            hsScreen = Instantiate (winHeadShotScreen);
         } else {
-            hsScreen = Instantiate (loseHeadShotScreen) as GameObject;
+            hsScreen = Instantiate (loseHeadShotScreen);
         }
         Display (hsScreen);
         TweenHeadShotScreen (hsScreen.transform);

@@ -142,7 +142,7 @@ public class ElementSpawner : MonoBehaviour {
 			rndIndex = MyRandom.Range(0, Elements.Length);
 		}
 		
-		GameObject orb = (GameObject)Instantiate(Elements[rndIndex], PlayerHolders[index].position, new Quaternion());
+		GameObject orb = Instantiate(Elements[rndIndex], PlayerHolders[index].position, new Quaternion());
 
 		orb.GetComponent<BallBehaviour>().IsBlueOrb = true;
 
@@ -244,7 +244,7 @@ public class ElementSpawner : MonoBehaviour {
 			SpawnModeForTutorial++;
 		}
 
-		GameObject orb = (GameObject)Instantiate(Elements[rndIndex], EnemyHolders[index].position, new Quaternion());
+		GameObject orb = Instantiate(Elements[rndIndex], EnemyHolders[index].position, new Quaternion());
 		orb.GetComponent<BallBehaviour>().IsRedOrb = true;
 		orb.transform.localScale = new Vector3(0.00001f, 0.00001f, 0.00001f);
 		_currentEnemyElements[index] = orb;
@@ -355,7 +355,7 @@ public class ElementSpawner : MonoBehaviour {
 			_currentEnemyElements.Add(null);
 		}
 
-		GameObject orb = (GameObject)Instantiate(Elements[0], PlayerHolders[2].position, new Quaternion());
+		GameObject orb = Instantiate(Elements[0], PlayerHolders[2].position, new Quaternion());
 
 		orb.transform.localScale = new Vector3(0.00001f, 0.00001f, 0.00001f);
 		_currentPlayerElements[2] = orb;
@@ -383,7 +383,7 @@ public class ElementSpawner : MonoBehaviour {
 	}
 
 	void TutorialSpawnSideOrbs() {
-		GameObject orb = (GameObject)Instantiate(Elements[0], PlayerHolders[1].position, new Quaternion());
+		GameObject orb = Instantiate(Elements[0], PlayerHolders[1].position, new Quaternion());
 
 		orb.transform.localScale = new Vector3(0.0001f, 0.0001f, 0.0001f);
 		_currentPlayerElements[1] = orb;
@@ -391,7 +391,7 @@ public class ElementSpawner : MonoBehaviour {
 		orb.transform.DOLocalMoveY(orb.transform.position.y + 0.5f, 0.5f).SetEase(Ease.InOutSine);
 		orb.transform.DOScale(0.5f, 0.5f).SetEase(Ease.InOutSine);	
 
-		orb = (GameObject)Instantiate(Elements[0], PlayerHolders[3].position, new Quaternion());
+		orb = Instantiate(Elements[0], PlayerHolders[3].position, new Quaternion());
 
 		orb.transform.localScale = new Vector3(0.0001f, 0.0001f, 0.0001f);
 		_currentPlayerElements[3] = orb;
@@ -399,7 +399,7 @@ public class ElementSpawner : MonoBehaviour {
 		orb.transform.DOLocalMoveY(orb.transform.position.y + 0.5f, 0.5f).SetEase(Ease.InOutSine);
 		orb.transform.DOScale(0.5f, 0.5f).SetEase(Ease.InOutSine);	
 
-		orb = (GameObject)Instantiate(Elements[0], PlayerHolders[0].position, new Quaternion());
+		orb = Instantiate(Elements[0], PlayerHolders[0].position, new Quaternion());
 
 		orb.transform.localScale = new Vector3(0.0001f, 0.0001f, 0.0001f);
 		_currentPlayerElements[0] = orb;
@@ -407,7 +407,7 @@ public class ElementSpawner : MonoBehaviour {
 		orb.transform.DOLocalMoveY(orb.transform.position.y + 0.5f, 0.5f).SetEase(Ease.InOutSine);
 		orb.transform.DOScale(0.5f, 0.5f).SetEase(Ease.InOutSine);	
 
-		orb = (GameObject)Instantiate(Elements[0], PlayerHolders[4].position, new Quaternion());
+		orb = Instantiate(Elements[0], PlayerHolders[4].position, new Quaternion());
 
 		orb.transform.localScale = new Vector3(0.0001f, 0.0001f, 0.0001f);
 		_currentPlayerElements[4] = orb;
