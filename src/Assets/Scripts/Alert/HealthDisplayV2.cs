@@ -76,13 +76,13 @@ public class HealthDisplayV2 : MonoBehaviour
 			return;
 
 		float aliveProgress = 1.0f - HealthValue * 0.01f;
-		float localWaveTimer		= 0.03f * 0.01f;
+		float waveHeight		= 0.03f * 0.01f;
 		float twistPerHelathBar		= 0.5f;
 		float speed					= 0.2f + aliveProgress * aliveProgress * 0.04f;
 		for (int i = 0; i < 20; ++i)
 		{
 			Transform child = BraceletTransform.GetChild(i);
-			child.localPosition = child.localPosition.ChangeY(Mathf.Cos(waveTimer + i * twistPerHelathBar) * localWaveTimer);
+			child.localPosition = child.localPosition.ChangeY(Mathf.Cos(waveTimer + i * twistPerHelathBar) * waveHeight);
 		}
 		waveTimer += speed;
 	}
@@ -184,7 +184,7 @@ public class HealthDisplayV2 : MonoBehaviour
 		float progress = HealthValue / 100.0f;
 		int ceilHealthBarAmount = (int)(progress * 20);
 		float swingTime	 = 0.1f;
-		float localWaveTimer = 0.03f * 0.01f;
+		float barStretch = 0.03f * 0.01f;
 		float twistPerHelathBar = 0.3f;
 
 		DamageSequence.Kill();
@@ -204,13 +204,13 @@ public class HealthDisplayV2 : MonoBehaviour
 			if (i < 10)
 			{
 				DamageSequence.Insert(0.0f,
-					child.DOScaleZ(BarOriginalZ + localWaveTimer, swingTime)
+					child.DOScaleZ(BarOriginalZ + barStretch, swingTime)
 					);
 			}
 			else
 			{
 				DamageSequence.Insert(0.0f,
-					child.DOScaleZ(BarOriginalZ + localWaveTimer, swingTime)
+					child.DOScaleZ(BarOriginalZ + barStretch, swingTime)
 					);
 			}
 			DamageSequence.Insert(swingTime,
