@@ -15,40 +15,40 @@ public class ThrowAlert : MonoBehaviour
     private Sequence outSeq = null;
     private float delayToUse = 1.3f;
     private Transform alertObject;
-    private Transform healthObject;
+    private Transform messageObject;
 
     // Use this for initialization
     void Start()
     {
         float AnimationTime = 0.2f;
         alertObject = transform.GetChild(2);
-        healthObject = transform.GetChild(3);
+        messageObject = transform.GetChild(3);
         alertObject.parent = null;
         TextMesh alertTM = alertObject.GetComponent<TextMesh>();
         alertTM.color = alertTM.color.CopyAndSetAlpha(0);
-        healthObject.parent = null;
-        TextMesh healthTM = healthObject.GetComponent<TextMesh>();
+        messageObject.parent = null;
+        TextMesh messageTM = messageObject.GetComponent<TextMesh>();
         if (MessageCounter == 1)
         {
             if (IsMergeAlert == true)
             {
-                healthObject.localScale = new Vector3(0.0018f, 0.0018f, 1);
-                healthTM.text = "'MERGE' COMMAND\nWRONG INPUT";
+                messageObject.localScale = new Vector3(0.0018f, 0.0018f, 1);
+                messageTM.text = "'MERGE' COMMAND\nWRONG INPUT";
             }
             else if (IsPickAlert == true)
             {
-                healthObject.localScale = new Vector3(0.0021f, 0.0021f, 1);
-                healthTM.text = "'PICK' COMMAND\nFAILED";
+                messageObject.localScale = new Vector3(0.0021f, 0.0021f, 1);
+                messageTM.text = "'PICK' COMMAND\nFAILED";
             }
             else if (IsShieldAlert == true)
             {
-                healthObject.localScale = new Vector3(0.004f, 0.004f, 1);
-                healthTM.text = "SHIELD: TOO SMALL";
+                messageObject.localScale = new Vector3(0.004f, 0.004f, 1);
+                messageTM.text = "SHIELD: TOO SMALL";
             }
             else
             {
-                healthObject.localScale = new Vector3(0.0038f, 0.0038f, 1);
-                healthTM.text = "PRIMITIVES CANNOT\nBE THROWN";
+                messageObject.localScale = new Vector3(0.0038f, 0.0038f, 1);
+                messageTM.text = "PRIMITIVES CANNOT\nBE THROWN";
             }
             
         }
@@ -56,23 +56,23 @@ public class ThrowAlert : MonoBehaviour
         {
             if (IsMergeAlert == true)
             {
-                healthObject.localScale = new Vector3(0.0018f, 0.0018f, 1);
-                healthTM.text = "CANNOT MERGE\nPRIMITIVE W. SPELL";
+                messageObject.localScale = new Vector3(0.0018f, 0.0018f, 1);
+                messageTM.text = "CANNOT MERGE\nPRIMITIVE W. SPELL";
             }
             else if (IsPickAlert == true)
             {
-                healthObject.localScale = new Vector3(0.0023f, 0.0023f, 1);
-                healthTM.text = "ORB ALREADY\nIN PALM";
+                messageObject.localScale = new Vector3(0.0023f, 0.0023f, 1);
+                messageTM.text = "ORB ALREADY\nIN PALM";
             }
             else if (IsShieldAlert == true)
             {
-                healthObject.localScale = new Vector3(0.0038f, 0.0038f, 1);
-                healthTM.text = "INSUFFICENT SHIELD\nAREA";
+                messageObject.localScale = new Vector3(0.0038f, 0.0038f, 1);
+                messageTM.text = "INSUFFICENT SHIELD\nAREA";
             }
             else
             {
-                healthObject.localScale = new Vector3(0.0042f, 0.0042f, 1);
-                healthTM.text = "CANNOT THROW\nPRIMITIVE TYPES";
+                messageObject.localScale = new Vector3(0.0042f, 0.0042f, 1);
+                messageTM.text = "CANNOT THROW\nPRIMITIVE TYPES";
             }
         }
 
@@ -84,9 +84,9 @@ public class ThrowAlert : MonoBehaviour
                     .Append(DOTween.ToAlpha(() => alertTM.color, x => alertTM.color = x, 1f, 0.1f));
 
         Sequence sH = DOTween.Sequence();
-        DOTween.Sequence().Append(sH.Append(DOTween.To(() => healthTM.color, x => healthTM.color = x, healthTM.color.MulRGB(2f), 0.1f))
-                    .Append(DOTween.To(() => healthTM.color, x => healthTM.color = x, healthTM.color, 0.1f)).SetLoops(3))
-                    .Append(DOTween.To(() => healthTM.color, x => healthTM.color = x, healthTM.color.MulRGB(2f), 0.1f));
+        DOTween.Sequence().Append(sH.Append(DOTween.To(() => messageTM.color, x => messageTM.color = x, messageTM.color.MulRGB(2f), 0.1f))
+                    .Append(DOTween.To(() => messageTM.color, x => messageTM.color = x, messageTM.color, 0.1f)).SetLoops(3))
+                    .Append(DOTween.To(() => messageTM.color, x => messageTM.color = x, messageTM.color.MulRGB(2f), 0.1f));
 
         delayOver = false;
         finishedAppearing = false;
@@ -104,9 +104,9 @@ public class ThrowAlert : MonoBehaviour
             Material childTwoMaterial = this.transform.GetChild(1).GetComponent<MeshRenderer>().material;
             outSeq.Insert(0, childTwoMaterial.DOColor(childTwoMaterial.color.CopyAndSetAlpha(0f), FadeTime).SetDelay(TimeTillMoveAndFade));
             outSeq.Insert(0, DOTween.ToAlpha(() => alertTM.color, x => alertTM.color = x, 0f, FadeTime).SetDelay(TimeTillMoveAndFade));
-            outSeq.Insert(0, this.transform.DOMoveY(0, TimeTillMoveAndFade).SetRelative(true).OnComplete(() => { delayOver = true; alertObject.parent = this.transform; healthObject.parent = this.transform; }));
+            outSeq.Insert(0, this.transform.DOMoveY(0, TimeTillMoveAndFade).SetRelative(true).OnComplete(() => { delayOver = true; alertObject.parent = this.transform; messageObject.parent = this.transform; }));
 
-            outSeq.Insert(0, DOTween.ToAlpha(() => healthTM.color, x => healthTM.color = x, 0f, FadeTime).SetDelay(TimeTillMoveAndFade).OnComplete(()=> { Destroy(this.gameObject); }));
+            outSeq.Insert(0, DOTween.ToAlpha(() => messageTM.color, x => messageTM.color = x, 0f, FadeTime).SetDelay(TimeTillMoveAndFade).OnComplete(()=> { Destroy(this.gameObject); }));
         });
 
         SFXManager.PlayError(this.gameObject);
@@ -125,15 +125,15 @@ public class ThrowAlert : MonoBehaviour
             outSeq.Kill();
             this.transform.DOMoveY(0.2f, AnimationTime).SetRelative(true).SetEase(Ease.OutSine);
             alertObject.parent = this.transform;
-            healthObject.parent = this.transform;
+            messageObject.parent = this.transform;
             Material childOneMaterial = this.transform.GetChild(0).GetComponent<MeshRenderer>().material;
             childOneMaterial.DOColor(childOneMaterial.color.CopyAndSetAlpha(0f), AnimationTime);
             Material childTwoMaterial = this.transform.GetChild(1).GetComponent<MeshRenderer>().material;
             childTwoMaterial.DOColor(childTwoMaterial.color.CopyAndSetAlpha(0f), AnimationTime);
             TextMesh alertTM = alertObject.GetComponent<TextMesh>();
             DOTween.ToAlpha(() => alertTM.color, x => alertTM.color = x, 0f, AnimationTime);
-            TextMesh healthTM = healthObject.GetComponent<TextMesh>();
-            DOTween.ToAlpha(() => healthTM.color, x => healthTM.color = x, 0f, AnimationTime).OnComplete(() => { Destroy(this.gameObject); });
+            TextMesh messageTM = messageObject.GetComponent<TextMesh>();
+            DOTween.ToAlpha(() => messageTM.color, x => messageTM.color = x, 0f, AnimationTime).OnComplete(() => { Destroy(this.gameObject); });
         }
         
     }
