@@ -81,12 +81,12 @@ public class GameButtonLogic : MonoBehaviour
     
     private void FadeIn(TweenCallback fn, float fade_dur)
     {
-        Image w = Instantiate(black_fade, rightCanvas.transform).GetComponent<Image>();
-        w.DOFade(1.0f, fade_dur);
-        Image y = Instantiate(black_fade, leftCanvas.transform).GetComponent<Image>();
-        y.DOFade(1.0f, fade_dur);
-        Image g = Instantiate(black_fade, ctrCanvas.transform).GetComponent<Image>();
-        g.DOFade(1.0f, fade_dur).OnComplete(() =>
+        Image rightFade = Instantiate(black_fade, rightCanvas.transform).GetComponent<Image>();
+        rightFade.DOFade(1.0f, fade_dur);
+        Image leftFade = Instantiate(black_fade, leftCanvas.transform).GetComponent<Image>();
+        leftFade.DOFade(1.0f, fade_dur);
+        Image centerFade = Instantiate(black_fade, ctrCanvas.transform).GetComponent<Image>();
+        centerFade.DOFade(1.0f, fade_dur).OnComplete(() =>
         {
             fn();
         });
