@@ -158,16 +158,16 @@ public class ArenaLogic : MonoBehaviour
                 {
                     _countDownStarted = false;
 
-                    GameObject batch = GameObject.Find("AISelectionMenu");
+                    GameObject menu = GameObject.Find("AISelectionMenu");
                     
-                    batch.transform.Find("EasyAIButton").GetComponent<GameButtonUI>().FadeOut(0.5f);
-                    batch.transform.Find("EasyAIButton").GetComponent<GameButtonUI>().HideModel();
+                    menu.transform.Find("EasyAIButton").GetComponent<GameButtonUI>().FadeOut(0.5f);
+                    menu.transform.Find("EasyAIButton").GetComponent<GameButtonUI>().HideModel();
 
-                    batch.transform.Find("NormalAIButton").GetComponent<GameButtonUI>().FadeOut(0.5f);
-                    batch.transform.Find("NormalAIButton").GetComponent<GameButtonUI>().HideModel();
+                    menu.transform.Find("NormalAIButton").GetComponent<GameButtonUI>().FadeOut(0.5f);
+                    menu.transform.Find("NormalAIButton").GetComponent<GameButtonUI>().HideModel();
                     
-                    batch.transform.Find("HardAIButton").GetComponent<GameButtonUI>().FadeOut(0.5f);
-                    batch.transform.Find("HardAIButton").GetComponent<GameButtonUI>().HideModel();
+                    menu.transform.Find("HardAIButton").GetComponent<GameButtonUI>().FadeOut(0.5f);
+                    menu.transform.Find("HardAIButton").GetComponent<GameButtonUI>().HideModel();
 
                     DOTween.ToAlpha(() => centerText.color, x => centerText.color = x, 0, 0.5f);
                     MeshRenderer centerWall = GameObject.Find("CenterWall").GetComponent<MeshRenderer>();
