@@ -476,10 +476,8 @@ public class ShieldEffect2 : MonoBehaviour
             moveSeq = DOTween.Sequence();
 
             float time = 0.5f;
-            var distMul = gestureDetector.DistMultiplier;
-            float moveDist = distMul * speed;
-            var scaleMul = gestureDetector.ScaleMultipler;
-            float scaleMultiplier = 1f + scaleMul * speed;
+            float moveDist = gestureDetector.DistMultiplier * speed;
+            float scaleMultiplier = 1f + gestureDetector.ScaleMultipler * speed;
 
             Vector3 vMovedPos = transform.position + dir * moveDist;
             Vector3 vScale = new Vector3(transform.localScale.x * scaleMultiplier, transform.localScale.y * scaleMultiplier, transform.localScale.z);
