@@ -192,9 +192,9 @@ public class HealthDisplayV2 : MonoBehaviour
 		DamageSequence.Append(BraceletTransform.DOScaleX(2.7f, swingTime));
 		DamageSequence.Append(BraceletTransform.DOScaleX(2.5f, swingTime));
 
-		float xmulits = progress + 0.1f;
-		xmulits = xmulits > 1.0f ? 1.0f : xmulits;
-		Color col = GetHealthColor(xmulits);
+		float flashLevel = progress + 0.1f;
+		flashLevel = flashLevel > 1.0f ? 1.0f : flashLevel;
+		Color col = GetHealthColor(flashLevel);
 		
 		Color col2 = GetHealthColor(progress);
 		bool repsetYByZero = progress >= 0.25f ? true : false;
