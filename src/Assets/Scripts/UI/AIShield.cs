@@ -196,21 +196,21 @@ public class AIShield : MonoBehaviour
         if (IsForming)
         {
             //Update scale based on position of two points
-            Vector3 Position = (LeftPoint - RightPoint); //Difference between players 
+            Vector3 handsLine = (LeftPoint - RightPoint); //Difference between the hands 
             Vector3 Center = (LeftPoint + RightPoint) * 0.5f;
             transform.position = Center;
             transform.rotation = Quaternion.LookRotation(Forward, Up); //Look straight at player player
 
 
-            float xSize = Vector3.Project(Position, transform.right).magnitude; //Finds the magnitue of the vectors through facing direction
-            float ySize = Vector3.Project(Position, transform.up).magnitude;
+            float xSize = Vector3.Project(handsLine, transform.right).magnitude; //Finds the magnitue of the vectors through facing direction
+            float ySize = Vector3.Project(handsLine, transform.up).magnitude;
             transform.localScale = new Vector3(xSize * 1.05f, ySize * 1.05f, 0.4f);
 
             //Status
             ShieldStatus.transform.rotation = transform.rotation;
             ShieldStatus.transform.position = LeftPoint;
             ShieldStatus.transform.position += ShieldStatus.transform.right * xSize * 0.1f;
-            ShieldStatus.transform.position -= ShieldStatus.transform.up * ySize * 0.1f * (Vector3.Dot(Position, transform.up) > 0f ? 1 : -1);
+            ShieldStatus.transform.position -= ShieldStatus.transform.up * ySize * 0.1f * (Vector3.Dot(handsLine, transform.up) > 0f ? 1 : -1);
 
             float minscale = Mathf.Min(Mathf.Max(xSize, ySize), 0.4f);
             ShieldStatus.transform.localScale = new Vector3(minscale, minscale, 0.01f);
