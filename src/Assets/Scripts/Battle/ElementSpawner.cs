@@ -73,18 +73,18 @@ public class ElementSpawner : MonoBehaviour {
 			_currentPlayerElements[index] = null;
 
 			//Check if every other spot is null
-			int nullCounter = 0;
+			int orbsLeft = 0;
 			GameObject lastSpot = null;
 
 			foreach (GameObject item in _currentPlayerElements) {
 				if (item != null) {
 					lastSpot = item;
-					nullCounter++;
+					orbsLeft++;
 				}
 			}
 
 			//return if more than one other are not null
-			if (nullCounter > 1) {
+			if (orbsLeft > 1) {
 				return;
 			}
 
@@ -106,18 +106,18 @@ public class ElementSpawner : MonoBehaviour {
 			_currentEnemyElements[index] = null;
 
 			//Check if every other spot is null
-			int nullCounter = 0;
+			int orbsLeft = 0;
 			GameObject lastSpot = null;
 
 			foreach (GameObject item in _currentEnemyElements) {
 				if (item != null) {
 					lastSpot = item;
-					nullCounter++;
+					orbsLeft++;
 				}
 			}
 
 			//return if more than one other are not null
-			if (nullCounter > 1) {
+			if (orbsLeft > 1) {
 				return;
 			}
 
