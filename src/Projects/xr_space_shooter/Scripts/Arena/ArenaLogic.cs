@@ -227,35 +227,35 @@ public class ArenaLogic : MonoBehaviour
     {
         if ( MyNetworkManager.GetInstance() )
         {
-            OverloadEffect[] arr = GameObject.FindObjectsOfType<OverloadEffect>();
-            foreach (OverloadEffect each in arr)
+            OverloadEffect[] overloads = GameObject.FindObjectsOfType<OverloadEffect>();
+            foreach (OverloadEffect each in overloads)
             {
                 each.GetComponent<MyNetworkObject>().DeactivateDestroy();
                 each.Duration = 0;
             }
 
-            IcewallEffect[] arr1 = GameObject.FindObjectsOfType<IcewallEffect>();
-            foreach (IcewallEffect each in arr1)
+            IcewallEffect[] icewalls = GameObject.FindObjectsOfType<IcewallEffect>();
+            foreach (IcewallEffect each in icewalls)
             {
                 each.GetComponent<MyNetworkObject>().DeactivateDestroy();
                 each.Duration = 0;
             }
 
-            SmokeScreenEffect[] arr2 = GameObject.FindObjectsOfType<SmokeScreenEffect>();
-            foreach (SmokeScreenEffect each in arr2)
+            SmokeScreenEffect[] smokeScreens = GameObject.FindObjectsOfType<SmokeScreenEffect>();
+            foreach (SmokeScreenEffect each in smokeScreens)
             {
                 each.GetComponent<MyNetworkObject>().DeactivateDestroy();
             }
         }
         else
         {
-            OverloadEffect[] arr = GameObject.FindObjectsOfType<OverloadEffect>();
-            foreach (OverloadEffect each in arr)
+            OverloadEffect[] overloads = GameObject.FindObjectsOfType<OverloadEffect>();
+            foreach (OverloadEffect each in overloads)
             {
                 each.Duration = 0;
             }
-            IcewallEffect[] arr1 = GameObject.FindObjectsOfType<IcewallEffect>();
-            foreach (IcewallEffect each in arr1)
+            IcewallEffect[] icewalls = GameObject.FindObjectsOfType<IcewallEffect>();
+            foreach (IcewallEffect each in icewalls)
             {
                 each.Duration = 0;
             }
