@@ -186,19 +186,19 @@ public class WinLoseLogic : MonoBehaviour {
     }
 
     void FadeWallHealth () {
-        Transform blueWalls = blueHealthDisplayer.transform.Find ("Markings");
-        Transform redWalls = redHealthDisplayer.transform.Find ("Markings");
+        Transform blueMarkings = blueHealthDisplayer.transform.Find ("Markings");
+        Transform redMarkings = redHealthDisplayer.transform.Find ("Markings");
 
         for (int i = 1; i <= 40; i++) {
-            Transform blueTexts = blueWalls.Find (i.ToString ());
-            FadeMaterial (blueTexts, 0, 2.0f);
-            Transform redTexts = redWalls.Find (i.ToString ());
-            FadeMaterial (redTexts, 0, 2.0f);
+            Transform blueMarking = blueMarkings.Find (i.ToString ());
+            FadeMaterial (blueMarking, 0, 2.0f);
+            Transform redMarking = redMarkings.Find (i.ToString ());
+            FadeMaterial (redMarking, 0, 2.0f);
         }
-        FadeMaterial (blueWalls.Find ("PointNumber"), 0, 2.0f);
-        FadeMaterial (blueWalls.Find ("PointText"), 0, 2.0f);
-        FadeMaterial (redWalls.Find ("PointNumber"), 0, 2.0f);
-        FadeMaterial (redWalls.Find ("PointText"), 0, 2.0f);
+        FadeMaterial (blueMarkings.Find ("PointNumber"), 0, 2.0f);
+        FadeMaterial (blueMarkings.Find ("PointText"), 0, 2.0f);
+        FadeMaterial (redMarkings.Find ("PointNumber"), 0, 2.0f);
+        FadeMaterial (redMarkings.Find ("PointText"), 0, 2.0f);
 
         Transform blueRings = blueHealthDisplayer.transform.Find ("Rings");
         Transform blueInner = blueRings.Find ("Inner");
