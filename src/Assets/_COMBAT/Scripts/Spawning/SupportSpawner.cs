@@ -111,16 +111,16 @@ public class SupportSpawner : MonoBehaviour
 
     void OnDrawGizmosSelected()
     {
-        Vector3 pos = new Vector3(-size.x, (size.y) + yOffset, zPlane);
-        Vector3 posright = new Vector3(size.x, (size.y) + yOffset, zPlane);
-        Vector3 pos2 = new Vector3(-size.x, -size.y + yOffset, zPlane);
-        Vector3 posr2 = new Vector3(size.x, -size.y + yOffset, zPlane);
+        Vector3 topLeft = new Vector3(-size.x, (size.y) + yOffset, zPlane);
+        Vector3 topRight = new Vector3(size.x, (size.y) + yOffset, zPlane);
+        Vector3 bottomLeft = new Vector3(-size.x, -size.y + yOffset, zPlane);
+        Vector3 bottomRight = new Vector3(size.x, -size.y + yOffset, zPlane);
 
         Gizmos.color = new Color(1, 1, 1, 0.2f);
-        Debug.DrawLine(pos, posright);
-        Debug.DrawLine(pos, pos2);
-        Debug.DrawLine(posright, posr2);
-        Debug.DrawLine(pos2, posr2);
+        Debug.DrawLine(topLeft, topRight);
+        Debug.DrawLine(topLeft, bottomLeft);
+        Debug.DrawLine(topRight, bottomRight);
+        Debug.DrawLine(bottomLeft, bottomRight);
 
         Gizmos.DrawCube(new Vector3(0, yOffset, zPlane), new Vector3(size.x * 2f, size.y * 2f, 0));
     }
