@@ -36,7 +36,7 @@ public abstract class HandMovementV2 : MonoBehaviour
     GameObject orbMovingToHand;
     GameObject currentAlert;
     Vector3 direction;
-    float lastAccel;
+    float lastSpeed;
 
     protected abstract bool IsLeftHand { get; }
     protected abstract HandMovementV2 OtherHand { get; }
@@ -390,13 +390,13 @@ public abstract class HandMovementV2 : MonoBehaviour
         }
 
         Vector3 localVelocity = OVRInput.GetLocalControllerVelocity(Controller);
-        float accel = localVelocity.magnitude;
+        float speed = localVelocity.magnitude;
         Vector3 throwVelocity = OVRHandData.trackingSpace.localToWorldMatrix.MultiplyVector(localVelocity);
         Transform head = OVRHandData.centerEye;
 
-        if (accel > lastAccel
-            && accel < lastAccel * (ThrowThreshold * (1.4f - PlayerPrefs.GetFloat("Throw Threshold") * 0.5f))
-            && accel > 2.5f
+        if (speed > lastSpeed
+            && speed < lastSpeed * (ThrowThreshold * (1.4f - PlayerPrefs.GetFloat("Throw Threshold") * 0.5f))
+            && speed > 2.5f
             && Vector3.Dot(-head.forward, throwVelocity) < 0.0f)
         {
             GameObject held = heldElements[0] as GameObject;
@@ -411,7 +411,7 @@ public abstract class HandMovementV2 : MonoBehaviour
             }
         }
 
-        lastAccel = accel;
+        lastSpeed = speed;
     }
 
     void Throw(GameObject spell, Vector3 throwVelocity)
