@@ -158,16 +158,16 @@ public class ArenaLogic : MonoBehaviour
                 {
                     _countDownStarted = false;
 
-                    GameObject batch = GameObject.Find("AISelectionMenu");
+                    GameObject menu = GameObject.Find("AISelectionMenu");
                     
-                    batch.transform.Find("EasyAIButton").GetComponent<GameButtonUI>().FadeOut(0.5f);
-                    batch.transform.Find("EasyAIButton").GetComponent<GameButtonUI>().HideModel();
+                    menu.transform.Find("EasyAIButton").GetComponent<GameButtonUI>().FadeOut(0.5f);
+                    menu.transform.Find("EasyAIButton").GetComponent<GameButtonUI>().HideModel();
 
-                    batch.transform.Find("NormalAIButton").GetComponent<GameButtonUI>().FadeOut(0.5f);
-                    batch.transform.Find("NormalAIButton").GetComponent<GameButtonUI>().HideModel();
+                    menu.transform.Find("NormalAIButton").GetComponent<GameButtonUI>().FadeOut(0.5f);
+                    menu.transform.Find("NormalAIButton").GetComponent<GameButtonUI>().HideModel();
                     
-                    batch.transform.Find("HardAIButton").GetComponent<GameButtonUI>().FadeOut(0.5f);
-                    batch.transform.Find("HardAIButton").GetComponent<GameButtonUI>().HideModel();
+                    menu.transform.Find("HardAIButton").GetComponent<GameButtonUI>().FadeOut(0.5f);
+                    menu.transform.Find("HardAIButton").GetComponent<GameButtonUI>().HideModel();
 
                     DOTween.ToAlpha(() => centerText.color, x => centerText.color = x, 0, 0.5f);
                     MeshRenderer centerWall = GameObject.Find("CenterWall").GetComponent<MeshRenderer>();
@@ -227,35 +227,35 @@ public class ArenaLogic : MonoBehaviour
     {
         if ( MyNetworkManager.GetInstance() )
         {
-            OverloadEffect[] arr = GameObject.FindObjectsOfType<OverloadEffect>();
-            foreach (OverloadEffect each in arr)
+            OverloadEffect[] overloads = GameObject.FindObjectsOfType<OverloadEffect>();
+            foreach (OverloadEffect each in overloads)
             {
                 each.GetComponent<MyNetworkObject>().DeactivateDestroy();
                 each.Duration = 0;
             }
 
-            IcewallEffect[] arr1 = GameObject.FindObjectsOfType<IcewallEffect>();
-            foreach (IcewallEffect each in arr1)
+            IcewallEffect[] icewalls = GameObject.FindObjectsOfType<IcewallEffect>();
+            foreach (IcewallEffect each in icewalls)
             {
                 each.GetComponent<MyNetworkObject>().DeactivateDestroy();
                 each.Duration = 0;
             }
 
-            SmokeScreenEffect[] arr2 = GameObject.FindObjectsOfType<SmokeScreenEffect>();
-            foreach (SmokeScreenEffect each in arr2)
+            SmokeScreenEffect[] smokeScreens = GameObject.FindObjectsOfType<SmokeScreenEffect>();
+            foreach (SmokeScreenEffect each in smokeScreens)
             {
                 each.GetComponent<MyNetworkObject>().DeactivateDestroy();
             }
         }
         else
         {
-            OverloadEffect[] arr = GameObject.FindObjectsOfType<OverloadEffect>();
-            foreach (OverloadEffect each in arr)
+            OverloadEffect[] overloads = GameObject.FindObjectsOfType<OverloadEffect>();
+            foreach (OverloadEffect each in overloads)
             {
                 each.Duration = 0;
             }
-            IcewallEffect[] arr1 = GameObject.FindObjectsOfType<IcewallEffect>();
-            foreach (IcewallEffect each in arr1)
+            IcewallEffect[] icewalls = GameObject.FindObjectsOfType<IcewallEffect>();
+            foreach (IcewallEffect each in icewalls)
             {
                 each.Duration = 0;
             }
